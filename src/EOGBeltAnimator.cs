@@ -56,8 +56,7 @@ public class EOGBeltAnimator : MonoBehaviour
 
     public bool HasBadCrates()
     {
-        // True only with two or more queued bad crates.
-        return badCrates.Count > 1;
+        return badCrates.Count > 0;
     }
 
     public void OnEnable()

@@ -23,7 +23,7 @@ public class ImageHover : MonoBehaviour
         while (timer >= duration * 2f)
             timer -= duration * 2f;
 
-        float t = Mathf.PingPong(timer / duration, duration);
+        float t = Mathf.PingPong(timer, duration) / duration;
 
         target.anchorMin = Vector2.Lerp(Vector2.zero, repivot, Ease.EnumToFunc(easeFunc)(t, 0f, 1f, 1f));
         target.anchorMax = Vector2.Lerp(Vector2.one, Vector2.one + repivot, Ease.EnumToFunc(easeFunc)(t, 0f, 1f, 1f));

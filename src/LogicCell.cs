@@ -286,7 +286,7 @@ public class LogicCell : System.IEquatable<LogicCell>
         if(eastCell.distOfClosestDoor <= westCell.distOfClosestDoor)
         {
             UpdateClosestDoor(DirectionEnum.East, eastCell.distOfClosestDoor + 1);
-        } else if (westCell.distOfClosestDoor > eastCell.distOfClosestDoor)
+        } else if (westCell.distOfClosestDoor < eastCell.distOfClosestDoor)
         {
             UpdateClosestDoor(DirectionEnum.West, westCell.distOfClosestDoor + 1);
         }

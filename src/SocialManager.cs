@@ -151,7 +151,7 @@ public class SocialManager : MonoBehaviour {
 		public override bool IsHidden() {
 			// The full ending stays hidden until the okay ending's cutscene is unlocked.
 			if (cutsceneEnum == GameStateManager.UnlockedCutscenesEnum.BadEnding) {
-				return GameStateManager.Get().saveData.IsCutsceneUnlocked(GameStateManager.UnlockedCutscenesEnum.OkayEnding);
+				return !GameStateManager.Get().saveData.IsCutsceneUnlocked(GameStateManager.UnlockedCutscenesEnum.OkayEnding);
 			}
 			return false;
 		}
@@ -269,7 +269,7 @@ public class SocialManager : MonoBehaviour {
 			base.Report();
 		}
 		public override bool IsUnlocked() {
-			return GameStateManager.Get().saveData.GetArmsProgression() > 1f || achievement.percentCompleted >= 100d;
+			return GameStateManager.Get().saveData.GetArmsProgression() >= 1f || achievement.percentCompleted >= 100d;
 		}
 		public override bool IsHidden() {
 			return false;

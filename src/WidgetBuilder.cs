@@ -230,9 +230,10 @@ public class WidgetBuilder : MonoBehaviour {
 			Debug.LogWarning("Trying to build widget " + widgetData.Name + " with sprite \"" + widgetData.SpriteName + "\" but the widget doesn't have a SpriteRenderer!", newPrefab);
 		}
 
-		// Sized from the total output connection count, but indexed by the connection's index
-		// within its socket, and strict skips leave null entries.
+		// Sized from the total output connection count and filled in order across all sockets;
+		// strict skips and trash links leave the tail null.
 		newWidget.Mergables = new MergeStep[widgetData.GetOutputConnectionCount()];
+		int m = 0;
 
 		for(int o = 0; o < widgetData.OutputSockets.Count; o++) {
 			SocketData outputSocket = widgetData.OutputSockets[o];
@@ -254,7 +255,7 @@ public class WidgetBuilder : MonoBehaviour {
 					NodeData otherMergable = GetOtherWidget(mergeNode, outputSocket);
 					NodeData mergedPrefab = GetOutputWidget(mergeNode);
 
-					newWidget.Mergables[oc] = new MergeStep(otherMergable.Name, mergedPrefab.Name);
+					newWidget.Mergables[m++] = new MergeStep(otherMergable.Name, mergedPrefab.Name);
 
 				} else if(outputConnection.Name[0] == 'W') { // WidgetNode
 
