@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 public class ActionLogic : BaseLogic, IWidgetWatcher
@@ -61,6 +62,11 @@ public class ActionLogic : BaseLogic, IWidgetWatcher
     public bool CanMerge()
     {
         return true;
+    }
+
+    public IEnumerator Merge(string rhsWidgetName)
+    {
+        yield break;
     }
     #endregion
     #region IConsumable
