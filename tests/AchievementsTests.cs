@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using GooglePlayGames;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using Xunit;
+using Ach = SocialManager.AchievementEnum;
+
+public class AchievementsTests
+{
+    static RectTransform Ui(string name, Transform parent, float w, float h)
+    {
+        RectTransform rt = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
+        if (parent != null) rt.SetParent(parent, false);
+        rt.sizeDelta = new Vector2(w, h);
+        return rt;
+    }
+
+    // The Main scene's hub with its SocialManager; one frame starts both.
+    static GameStateManager Hub()
+    {
+        GameObject go = new GameObject("GameStateManager");
+        go.SetActive(false);
+        GameStateManager gsm = go.AddComponent<GameStateManager>();
+        gsm.social = go.AddComponent<SocialManager>();
+        go.SetActive(true);
+        Host.Step();
+        return gsm;
+    }
+
+    static Dictionary<string, double> OnPlatform()
+    {
+        Dictionary<string, double> got = new Dictionary<string, double>();
+        Social.LoadAchievements(all => { foreach (IAchievement a in all) got[a.id] = a.percentCompleted; });
+        return got;
+    }
+
+    [Fact]
+    public void ProgressGoesOutAfterSignInAndComesBackFromThePlatform()
+    {
+        Host.Reset();
+        GameStateManager gsm = Hub();
+        SocialManager social = gsm.social;
+        Assert.IsType<PlayGamesPlatform>(Social.Active);
+        gsm.saveData.SetLevelResult(4, true, false);
+
+        // Centred in a square, the logo meets both edges in the same frame after one second.
+        RectTransform screen = Ui("Screen", null, 200f, 200f), logo = Ui("Logo", screen, 100f, 100f);
+        logo.gameObject.SetActive(false);
+        DVDLogo dvd = logo.gameObject.AddComponent<DVDLogo>();
+        dvd.rect = logo;
+        dvd.parentRect = screen;
+        dvd.speed = 50f;
+        logo.gameObject.SetActive(true);
+        Host.Run(1.1f);
+        Assert.Contains(Host.Log, l => l.Contains("Corner Achieved"));
+        Assert.Empty(OnPlatform());
+
+        social.SignIn();
+        Assert.Contains("Warning: SocialManager - No achievements found", Host.Log);
+        social.IncrementEcoAchievement();
+        Dictionary<string, double> sent = OnPlatform();
+        Assert.Equal(100d, sent["ACHIEVEMENT_ID_DVD_CORNER"]);
+        Assert.Equal(100d, sent["ACHIEVEMENT_ID_FINISH_WEEK_1"]);
+        Assert.Equal(50d, sent["ACHIEVEMENT_ID_FINISH_WEEK_2"]);
+        Assert.Equal(10d, sent["ACHIEVEMENT_ID_ECO_FRIENDLY"], 3);
+        Assert.False(sent.ContainsKey("ACHIEVEMENT_ID_FINISH_FULL_END") || sent.ContainsKey("ACHIEVEMENT_ID_PERSISTENT"));
+
+        // Signing in again takes the platform's achievements: the eco day reported counts once.
+        social.SignIn();
+        Assert.Equal(1, social.GetAchievement(Ach.EcoFriendly).GetProgressCount());
+        Assert.Equal(5, social.GetAchievement(Ach.FinishWeek2).GetProgressCount());
+        int reports = Host.Log.FindAll(l => l.StartsWith("Log: Reporting achievement")).Count;
+        social.TriggerAchievement(Ach.DVDCorner);
+        social.TriggerAchievement(Ach.AllThumbs);
+        Assert.Equal(reports, Host.Log.FindAll(l => l.StartsWith("Log: Reporting achievement")).Count);
+        Assert.Contains("Error: Could not trigger achievement AllThumbs: Not a trigger!", Host.Log);
+    }
+
+    [Fact]
+    public void EveryArmSeenUnlocksThumbsAndTheFullEndShowsOnceTheOkayEndingIsUnlocked()
+    {
+        Host.Reset();
+        GameStateManager gsm = Hub();
+        SocialManager.AchievementHolder thumbs = gsm.social.GetAchievement(Ach.AllThumbs);
+        SocialManager.AchievementHolder full = gsm.social.GetAchievement(Ach.FinishFullEnd);
+        Assert.True(full.IsHidden());
+        Assert.False(full.IsVisible());
+        gsm.saveData.UnlockCutscene(GameStateManager.UnlockedCutscenesEnum.OkayEnding);
+        Assert.False(full.IsHidden());
+        Assert.True(full.IsVisible());
+
+        RectTransform rt = Ui("Arm", Ui("Menu", null, 400f, 400f), 100f, 300f);
+        rt.gameObject.SetActive(false);
+        Arm arm = rt.gameObject.AddComponent<Arm>();
+        arm.rect = rt;
+        rt.gameObject.SetActive(true);
+        for (int i = 0; i < Arm.MAX_ARMS; i++)
+        {
+            Assert.False(thumbs.IsUnlocked());
+            arm.armsIdx = i;
+            arm.AnimateIn();
+        }
+        Assert.True(thumbs.IsUnlocked());
+        Assert.Equal(Arm.MAX_ARMS, thumbs.GetProgressCount());
+    }
+}

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using GameStates;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using Xunit;
+
+// Builds objects as a scene holds them: made inactive, fields set, then woken.
+static class Scene
+{
+    public static GameObject Obj(string name, Transform parent = null, bool rect = false)
+    {
+        GameObject go = new GameObject(name);
+        if (rect) go.AddComponent<RectTransform>();
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    public static RectTransform Rect(string name, Transform parent, float w, float h)
+    {
+        RectTransform rt = (RectTransform)Obj(name, parent, true).transform;
+        rt.sizeDelta = new Vector2(w, h);
+        return rt;
+    }
+
+    // Sets a serialized field the scene would set, protected or private ones too.
+    public static void Set(object target, string field, object value)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) { f.SetValue(target, value); return; }
+        }
+        throw new ArgumentException(field);
+    }
+
+    public static GameStateManager Manager(GameStateManager.GameState start, Action<GameStateManager> setup = null)
+    {
+        GameObject go = new GameObject("GameStateManager");
+        go.SetActive(false);
+        GameStateManager gsm = go.AddComponent<GameStateManager>();
+        gsm.ticker = go.AddComponent<Metronome>();
+        gsm.startState = start;
+        gsm.levels = new[] { "A1", "A2" };
+        gsm.levelName = "A2";
+        setup?.Invoke(gsm);
+        go.SetActive(true);
+        return gsm;
+    }
+
+    public static AudioClip Clip(string name) { return AudioClip.Create(name, 240000, 1, 24000, false); }
+}
+
+public class ResultsTests
+{
+    static BossPoses.BossPair Pair(Transform parent, Action onReveal = null)
+    {
+        BossPoses.BossPair pair = new BossPoses.BossPair { target = Scene.Obj("Pose", parent), OnSpriteReveal = new UnityEvent() };
+        pair.target.SetActive(false);
+        if (onReveal != null) pair.OnSpriteReveal.AddListener(() => onReveal());
+        return pair;
+    }
+
+    static GameObject CratePrefab()
+    {
+        GameObject go = Scene.Obj("EOGCrate", null, true);
+        go.SetActive(false);
+        EOGCrate crate = go.AddComponent<EOGCrate>();
+        go.AddComponent<AudioSource>();
+        Scene.Set(crate, "crateSprite", Scene.Obj("Crate", go.transform, true).AddComponent<Image>());
+        Scene.Set(crate, "spritePOI", Scene.Obj("Contents", go.transform, true).AddComponent<Image>());
+        foreach (string emitter in new[] { "posEmitter", "negEmitter" })
+        {
+            ParticleSystem ps = Scene.Obj(emitter, go.transform).AddComponent<ParticleSystem>();
+            ps.duration = 0.3f;
+            Scene.Set(crate, emitter, ps);
+        }
+        Scene.Set(crate, "successClip", Scene.Clip("yay"));
+        Scene.Set(crate, "failClip", Scene.Clip("boo"));
+        GameObject mesh = Scene.Obj("Mesh", go.transform);
+        mesh.AddComponent<CrateStateListener>().meshToColor = mesh.AddComponent<MeshRenderer>();
+        return go;
+    }
+
+    // A shift's crates ride the belt and open; the bad ones go into the can one by one while the
+    // boss gets angrier, then he stamps the result. (4,1): a single bad crate is thrown away too.
+    [Theory]
+    [InlineData(3, 2, 2, "good")]
+    [InlineData(4, 1, 0, "good")]
+    [InlineData(5, 0, -1, "great")]
+    [InlineData(1, 4, 3, "bad")]
+    public void ShiftEndsWithCratesTrashAndStamp(int goods, int bads, int angriest, string stamp)
+    {
+        Host.Reset();
+        GameObject widget = Scene.Obj("Gear");
+        widget.SetActive(false);
+        SpriteRenderer sr = widget.AddComponent<SpriteRenderer>();
+        sr.sprite = new Sprite { name = "gear" };
+        widget.AddComponent<Conveyable>().MySprite = sr;
+        ResourceManager.Get().Add("Gear", "Widgets", widget);
+        ResourceManager.Get().Add("EOGCrate", "EOG", CratePrefab());
+
+        GameObject screen = Scene.Obj("ResultsScreen", null, true);
+        screen.SetActive(false);
+        EOGBeltAnimator belt = Scene.Obj("Belt", screen.transform, true).AddComponent<EOGBeltAnimator>();
+        belt.beltTransform = Scene.Rect("Strip", belt.transform, 400, 100);
+        belt.truckTransform = Scene.Rect("Truck", belt.transform, 200, 100);
+        belt.trashTargetTransform = Scene.Rect("TrashTarget", belt.transform, 10, 10);
+        belt.trashTossTrajectory = Enumerable.Range(0, 4).Select(i =>
+        {
+            RectTransform p = Scene.Rect("Toss" + i, belt.transform, 1, 1);
+            p.anchoredPosition = new Vector2(300 + 20 * i, i == 1 || i == 2 ? 80 : 0);
+            return p;
+        }).ToArray();
+        belt.trashThrowSpeed = 20000f;
+        Scene.Set(belt, "anims", new[] { belt.gameObject.AddComponent<Animator>() });
+        TrashCan can = Scene.Obj("Can", belt.transform, true).AddComponent<TrashCan>();
+        can.xform = (RectTransform)can.transform;
+        can.target = can.gameObject.AddComponent<Image>();
+        can.source = can.gameObject.AddComponent<AudioSource>();
+        can.progression = Enumerable.Range(0, 5).Select(i => new Sprite { name = "can" + i }).ToArray();
+        can.progressMod = 1;
+        belt.trashcan = can;
+
+        int mad = -1;
+        List<string> stamps = new List<string>();
+        BossPoses boss = Scene.Obj("Boss", screen.transform).AddComponent<BossPoses>();
+        boss.idleSprites = Enumerable.Range(0, 2).Select(i => new BossPoses.BossMapIdle
+        {
+            target = Pair(boss.transform).target, OnSpriteReveal = new UnityEvent(), OnSpriteShow = new UnityEvent()
+        }).ToArray();
+        boss.madSprites = Enumerable.Range(0, 4).Select(i => Pair(boss.transform, () => mad = Math.Max(mad, i))).ToArray();
+        boss.goodStampSprites = new[] { Pair(boss.transform, () => stamps.Add("good")), Pair(boss.transform) };
+        boss.greatStampSprites = new[] { Pair(boss.transform, () => stamps.Add("great")), Pair(boss.transform) };
+        boss.badStampSprites = new[] { Pair(boss.transform, () => stamps.Add("bad")), Pair(boss.transform) };
+        boss.walkAwaySprites = new[] { Pair(boss.transform), Pair(boss.transform) };
+        boss.rummageSprite = Pair(boss.transform);
+        boss.yellingSprite = Pair(boss.transform);
+        WinLosePoses poses = Scene.Obj("Hiro", screen.transform).AddComponent<WinLosePoses>();
+        poses.successSprites = Enumerable.Range(0, 2).Select(i => new WinLosePoses.HiroPair { target = Pair(poses.transform).target, OnSpriteReveal = new UnityEvent() }).ToArray();
+        poses.failSprites = Enumerable.Range(0, 2).Select(i => new WinLosePoses.HiroPair { target = Pair(poses.transform).target, OnSpriteReveal = new UnityEvent() }).ToArray();
+
+        GameObject rgo = Scene.Obj("IGResults");
+        rgo.SetActive(false);
+        IGResults results = rgo.AddComponent<IGResults>();
+        results.screen = screen;
+        results.belt = belt;
+        results.boss = boss;
+        results.poses = poses;
+        boss.results = results;
+        results.terminals = new[] { new IGResults.Terminal { widgetName = "Gear", maxCount = 5, quota = 3 } };
+        results.records = Enumerable.Range(0, goods + bads).Select(i => new IGResults.WidgetRecord { widgetName = "Gear", success = i >= bads }).ToList();
+        rgo.SetActive(true);
+        GameStateManager gsm = Scene.Manager(GameStateManager.GameState.PreGame, g => g.preGameDuration = 0f);
+
+        Host.Run(4f);
+        Assert.True(GameStateManager.IsInGameResults());
+        Host.Run(20f);
+
+        bool won = stamp != "bad";
+        Assert.Equal(bads, belt.GarbageCount);
+        Assert.Same(can.progression[bads], can.target.sprite);
+        Assert.Equal(angriest, mad);
+        Assert.Equal(new[] { stamp }, stamps);
+        Assert.Equal(won, boss.walkAwaySprites[0].target.activeSelf);
+        Assert.Equal(!won, boss.yellingSprite.target.activeSelf);
+        Assert.True((won ? poses.successSprites : poses.failSprites).Any(p => p.target.activeSelf));
+        EOGCrate[] crates = belt.beltTransform.Cast<Transform>().Concat(belt.trashTargetTransform.Cast<Transform>())
+            .Select(t => t.GetComponent<EOGCrate>()).ToArray();
+        Assert.Equal(goods + bads, crates.Length);
+        Assert.All(crates, c => Assert.False(c.gameObject.activeSelf));
+        Color[] colours = crates.Select(c => c.GetComponentInChildren<MeshRenderer>(true).material.color).ToArray();
+        Assert.Equal(goods, colours.Count(c => c.Equals(Color.green)));
+        Assert.Equal(bads, colours.Count(c => c.Equals(Color.red)));
+        Assert.Equal(bads, crates.Count(c => c.transform.parent == belt.trashTargetTransform));
+        Assert.Equal(won ? 2 : 0, gsm.saveData.LevelProg);
+        Assert.Equal(stamp == "great" ? 1 : 0, gsm.saveData.GetPerfectProgression());
+        Assert.Contains(Host.Log, l => l.Contains("] - LevelEnd\nlevel_name - A2\nlevel_idx - 1\nsuccess - " + won));
+    }
+}
