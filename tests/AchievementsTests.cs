@@ -7,26 +7,6 @@ using Ach = SocialManager.AchievementEnum;
 
 public class AchievementsTests
 {
-    static RectTransform Ui(string name, Transform parent, float w, float h)
-    {
-        RectTransform rt = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
-        if (parent != null) rt.SetParent(parent, false);
-        rt.sizeDelta = new Vector2(w, h);
-        return rt;
-    }
-
-    // The Main scene's hub with its SocialManager; one frame starts both.
-    static GameStateManager Hub()
-    {
-        GameObject go = new GameObject("GameStateManager");
-        go.SetActive(false);
-        GameStateManager gsm = go.AddComponent<GameStateManager>();
-        gsm.social = go.AddComponent<SocialManager>();
-        go.SetActive(true);
-        Host.Step();
-        return gsm;
-    }
-
     static Dictionary<string, double> OnPlatform()
     {
         Dictionary<string, double> got = new Dictionary<string, double>();
@@ -38,13 +18,14 @@ public class AchievementsTests
     public void ProgressGoesOutAfterSignInAndComesBackFromThePlatform()
     {
         Host.Reset();
-        GameStateManager gsm = Hub();
+        GameStateManager gsm = Scene.Hub();
+        Host.Step();
         SocialManager social = gsm.social;
         Assert.IsType<PlayGamesPlatform>(Social.Active);
         gsm.saveData.SetLevelResult(4, true, false);
 
         // Centred in a square, the logo meets both edges in the same frame after one second.
-        RectTransform screen = Ui("Screen", null, 200f, 200f), logo = Ui("Logo", screen, 100f, 100f);
+        RectTransform screen = Scene.Rect("Screen", null, 200f, 200f), logo = Scene.Rect("Logo", screen, 100f, 100f);
         logo.gameObject.SetActive(false);
         DVDLogo dvd = logo.gameObject.AddComponent<DVDLogo>();
         dvd.rect = logo;
@@ -80,7 +61,8 @@ public class AchievementsTests
     public void EveryArmSeenUnlocksThumbsAndTheFullEndShowsOnceTheOkayEndingIsUnlocked()
     {
         Host.Reset();
-        GameStateManager gsm = Hub();
+        GameStateManager gsm = Scene.Hub();
+        Host.Step();
         SocialManager.AchievementHolder thumbs = gsm.social.GetAchievement(Ach.AllThumbs);
         SocialManager.AchievementHolder full = gsm.social.GetAchievement(Ach.FinishFullEnd);
         Assert.True(full.IsHidden());
@@ -89,7 +71,7 @@ public class AchievementsTests
         Assert.False(full.IsHidden());
         Assert.True(full.IsVisible());
 
-        RectTransform rt = Ui("Arm", Ui("Menu", null, 400f, 400f), 100f, 300f);
+        RectTransform rt = Scene.Rect("Arm", Scene.Rect("Menu", null, 400f, 400f), 100f, 300f);
         rt.gameObject.SetActive(false);
         Arm arm = rt.gameObject.AddComponent<Arm>();
         arm.rect = rt;

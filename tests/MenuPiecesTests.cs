@@ -5,25 +5,6 @@ using Xunit;
 
 public class MenuPiecesTests
 {
-    static RectTransform Ui(string name, Transform parent, float w, float h)
-    {
-        RectTransform rt = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
-        if (parent != null) rt.SetParent(parent, false);
-        rt.sizeDelta = new Vector2(w, h);
-        return rt;
-    }
-
-    // The Main scene's hub, holding a SocialManager as its social; its fields set before Awake.
-    static GameStateManager Hub()
-    {
-        GameObject go = new GameObject("GameStateManager");
-        go.SetActive(false);
-        GameStateManager gsm = go.AddComponent<GameStateManager>();
-        gsm.social = go.AddComponent<SocialManager>();
-        go.SetActive(true);
-        return gsm;
-    }
-
     // Begins a drag and moves the pointer by each dy, as the clipboard's event trigger would.
     static void Drag(ClipboardStack stack, params float[] dys)
     {
@@ -35,13 +16,13 @@ public class MenuPiecesTests
     public void ClipboardSwipesDropTopSheetsThenTheLastRaisesFinalSwipe()
     {
         Host.Reset();
-        RectTransform board = Ui("Clipboard", null, 400f, 500f);
+        RectTransform board = Scene.Rect("Clipboard", null, 400f, 500f);
         board.gameObject.SetActive(false);
         ClipboardStack stack = board.gameObject.AddComponent<ClipboardStack>();
         stack.paperStack = new Graphic[3];
-        for (int i = 0; i < 3; i++) stack.paperStack[i] = Ui("Sheet" + i, board, 300f, 400f).gameObject.AddComponent<Image>();
-        stack.thumbDown = Ui("ThumbDown", board, 50f, 50f).gameObject.AddComponent<Image>();
-        stack.thumbUp = Ui("ThumbUp", board, 50f, 50f).gameObject.AddComponent<Image>();
+        for (int i = 0; i < 3; i++) stack.paperStack[i] = Scene.Rect("Sheet" + i, board, 300f, 400f).gameObject.AddComponent<Image>();
+        stack.thumbDown = Scene.Rect("ThumbDown", board, 50f, 50f).gameObject.AddComponent<Image>();
+        stack.thumbUp = Scene.Rect("ThumbUp", board, 50f, 50f).gameObject.AddComponent<Image>();
         board.gameObject.SetActive(true);
         int finals = 0;
         stack.OnFinalSwipe = () => finals++;
@@ -77,7 +58,7 @@ public class MenuPiecesTests
     public void ImageHoverGoesOutAndBackWithoutPassingItsPeak()
     {
         Host.Reset();
-        RectTransform target = Ui("Hover", Ui("Menu", null, 400f, 400f), 100f, 100f);
+        RectTransform target = Scene.Rect("Hover", Scene.Rect("Menu", null, 400f, 400f), 100f, 100f);
         target.gameObject.SetActive(false);
         ImageHover hover = target.gameObject.AddComponent<ImageHover>();
         hover.target = target;
@@ -102,8 +83,8 @@ public class MenuPiecesTests
     public void ArmSlidesInRecordingItsArmAsSeenThenSlidesOut()
     {
         Host.Reset();
-        GameStateManager gsm = Hub();
-        RectTransform rt = Ui("Arm", Ui("Hub", null, 800f, 600f), 100f, 200f);
+        GameStateManager gsm = Scene.Hub();
+        RectTransform rt = Scene.Rect("Arm", Scene.Rect("Hub", null, 800f, 600f), 100f, 200f);
         rt.gameObject.SetActive(false);
         Arm arm = rt.gameObject.AddComponent<Arm>();
         arm.rect = rt;
@@ -133,9 +114,9 @@ public class MenuPiecesTests
     public void DVDLogoCornerHitTriggersTheAchievement()
     {
         Host.Reset();
-        GameStateManager gsm = Hub();
+        GameStateManager gsm = Scene.Hub();
         // Equal free space on both axes (200 x 200), so the first bounces land in the same frame.
-        RectTransform logo = Ui("Logo", Ui("Screen", null, 300f, 250f), 100f, 50f);
+        RectTransform logo = Scene.Rect("Logo", Scene.Rect("Screen", null, 300f, 250f), 100f, 50f);
         logo.gameObject.SetActive(false);
         DVDLogo dvd = logo.gameObject.AddComponent<DVDLogo>();
         dvd.rect = logo;
