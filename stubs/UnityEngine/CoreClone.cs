@@ -13,7 +13,7 @@ namespace UnityEngine
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Assembly Engine = typeof(Object).Assembly;
 
-        internal static Object Make(Object original, Transform parent, bool worldStays, Tuple<Vector3, Quaternion> at)
+        internal static Object Make(Object original)
         {
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -35,23 +35,8 @@ namespace UnityEngine
                 }
             }
             root.name = src.name + "(Clone)";
-            Transform t = root.transform;
-            if (at != null)
-            {
-                if (parent != null) t.SetParent(parent, false);
-                t.position = at.Item1;
-                t.rotation = at.Item2;
-            }
-            else if (parent == null || worldStays)
-            {
-                t.position = src.transform.position;
-                t.rotation = src.transform.rotation;
-                if (parent != null) t.SetParent(parent, true);
-            }
-            else
-            {
-                t.SetParent(parent, false);
-            }
+            root.transform.position = src.transform.position;
+            root.transform.rotation = src.transform.rotation;
             root.building = false;
             if (root.activeInHierarchy) Life.Activate(root);
             return (Object)map[original];

@@ -12,13 +12,11 @@ namespace UnityEngine
     {
         readonly byte[] data;
 
-        public TextAsset() : this("") { }
         public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { data = bytes; }
 
         public byte[] bytes { get { return data; } }
         public string text { get { return new StreamReader(new MemoryStream(data), Encoding.UTF8, true).ReadToEnd(); } }
-        public override string ToString() { return text; }
     }
 
     public static class Resources
@@ -35,10 +33,9 @@ namespace UnityEngine
             held.Clear();
         }
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
-        public static Object Load(string path, Type type)
+        static Object Load(string path, Type type)
         {
             if (registered.TryGetValue(path, out Object reg) && type.IsInstanceOfType(reg)) return reg;
             string full = Path.Combine(Host.ResourcesFolder, path);

@@ -27,7 +27,7 @@ namespace UnityEngine
                 return parentT == null ? local : parentT.localToWorldMatrix * local;
             }
         }
-        public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
+        internal Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
         public Vector3 position
         {
@@ -41,12 +41,7 @@ namespace UnityEngine
             set { localRot = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-
-        public Vector3 lossyScale { get { return parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl); } }
-
-        public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
-        public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
+        internal Vector3 lossyScale { get { return parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl); } }
 
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
 
@@ -78,12 +73,11 @@ namespace UnityEngine
 
         internal List<Transform> Siblings() { return parentT == null ? Host.roots : parentT.children; }
 
-        public Transform root { get { return parentT == null ? this : parentT.root; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public int GetSiblingIndex() { return Siblings().IndexOf(this); }
 
-        public void SetSiblingIndex(int index)
+        void SetSiblingIndex(int index)
         {
             List<Transform> list = Siblings();
             list.Remove(this);
@@ -93,6 +87,7 @@ namespace UnityEngine
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(Siblings().Count); }
 
+        // foreach over a transform walks its children.
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         // Puts a transform of another kind (a RectTransform) in this one's place, as the engine

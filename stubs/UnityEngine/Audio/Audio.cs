@@ -5,18 +5,14 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
-        public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
+        // Seconds of sound.
+        public float length { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             AudioClip clip = new AudioClip();
             clip.name = name;
-            clip.samples = lengthSamples;
-            clip.channels = channels;
-            clip.frequency = frequency;
+            clip.length = frequency > 0 ? (float)lengthSamples / frequency : 0f;
             return clip;
         }
     }
@@ -26,10 +22,9 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
-        public bool loop;
         public bool isPlaying { get; private set; }
         // Seconds into the clip.
-        public float time;
+        private float time;
 
         public void Play()
         {
@@ -48,9 +43,7 @@ namespace UnityEngine
             if (!isPlaying) return;
             if (clip == null) { Stop(); return; }
             time += Time.deltaTime * Mathf.Abs(pitch);
-            if (time < clip.length) return;
-            if (loop) time = clip.length > 0f ? time % clip.length : 0f;
-            else Stop();
+            if (time >= clip.length) Stop();
         }
     }
 

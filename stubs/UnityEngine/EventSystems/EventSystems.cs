@@ -14,7 +14,6 @@ namespace UnityEngine.EventSystems
         public int pointerId;
         public Vector2 position;
         public Vector2 delta;
-        public Vector2 pressPosition;
         public GameObject pointerEnter;
         public GameObject pointerDrag;
     }

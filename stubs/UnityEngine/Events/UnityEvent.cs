@@ -18,11 +18,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            if (listeners != null) listeners.Remove(call);
-        }
-
         public void Invoke()
         {
             if (listeners == null) return;

@@ -29,7 +29,6 @@ namespace UnityEngine
                 }
                 return instance;
             }
-            set { instance = shared = value; }
         }
     }
 

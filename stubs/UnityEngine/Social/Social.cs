@@ -39,7 +39,6 @@ namespace UnityEngine
 
         public static IAchievement CreateAchievement() { return Active.CreateAchievement(); }
         public static void LoadAchievements(Action<IAchievement[]> callback) { Active.LoadAchievements(callback); }
-        public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { Active.ReportProgress(achievementID, progress, callback); }
         public static void ShowAchievementsUI() { Active.ShowAchievementsUI(); }
 
         // Puts a fresh local platform back in place (the host resets between runs).
@@ -62,7 +61,7 @@ namespace UnityEngine
             public double percentCompleted { get; set; }
             public DateTime lastReportedDate { get; set; }
 
-            public void ReportProgress(Action<bool> callback) { Social.ReportProgress(id, percentCompleted, callback); }
+            public void ReportProgress(Action<bool> callback) { Active.ReportProgress(id, percentCompleted, callback); }
         }
 
         private class LocalPlatform : ISocialPlatform

@@ -6,7 +6,6 @@ namespace UnityEngine
     {
         internal Color tint = Color.white;
 
-        public Color GetColor() { return tint; }
         public float GetAlpha() { return tint.a; }
     }
 

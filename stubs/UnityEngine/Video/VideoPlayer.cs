@@ -15,23 +15,22 @@ namespace UnityEngine.Video
 
         public event EventHandler loopPointReached;
         public VideoClip clip;
-        public bool playOnAwake = true;
-        public bool isLooping;
-        public double time;
         public bool isPlaying { get; private set; }
+        // Seconds into the clip.
+        private double time;
 
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; time = 0; }
 
-        private void OnEnable() { if (playOnAwake) Play(); }
+        // Plays on awake, as the engine's player does by default.
+        private void OnEnable() { Play(); }
 
         private void Update()
         {
             if (!isPlaying || clip == null) return;
             time += Time.deltaTime;
             if (time < clip.length) return;
-            if (isLooping) time = 0;
-            else Stop();
+            isPlaying = false;
+            time = 0;
             if (loopPointReached != null) loopPointReached(this);
         }
     }
