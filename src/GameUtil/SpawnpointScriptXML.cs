@@ -20,7 +20,7 @@ namespace GameUtil {
         }
 
         public void SaveToFile(string levelName) {
-            string path = Path.Combine(Host.ResourcesFolder, ResourcePath(levelName) + ".xml");
+            string path = Path.Combine(Application.dataPath, "Resources", ResourcePath(levelName) + ".xml");
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             using (var writer = new StreamWriter(path)) {
                 new XmlSerializer(typeof(SpawnpointScriptXML)).Serialize(writer, this);

@@ -87,6 +87,9 @@ namespace UnityEngine
     {
         public static void OpenURL(string url) { Host.OpenedUrls.Add(url); }
 
+        // The folder that holds the game's Resources folder.
+        public static string dataPath { get { return System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(Host.ResourcesFolder).TrimEnd('/', '\\')); } }
+
         public static NetworkReachability internetReachability
         {
             get
