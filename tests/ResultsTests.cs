@@ -120,7 +120,7 @@ public class ResultsTests
         Assert.Equal(new[] { stamp }, stamps);
         Assert.Equal(won, boss.walkAwaySprites[0].target.activeSelf);
         Assert.Equal(!won, boss.yellingSprite.target.activeSelf);
-        Assert.True((won ? poses.successSprites : poses.failSprites).Any(p => p.target.activeSelf));
+        Assert.Contains(won ? poses.successSprites : poses.failSprites, p => p.target.activeSelf);
         EOGCrate[] crates = belt.beltTransform.Cast<Transform>().Concat(belt.trashTargetTransform.Cast<Transform>())
             .Select(t => t.GetComponent<EOGCrate>()).ToArray();
         Assert.Equal(goods + bads, crates.Length);
