@@ -80,7 +80,7 @@ namespace UnityEngine
                 bool engine = t.Assembly == Engine;
                 foreach (FieldInfo f in t.GetFields(Flags))
                 {
-                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || !Serializable(f.FieldType)) continue;
+                    if (f.IsNotSerialized || !Serializable(f.FieldType)) continue;
                     if (!engine && (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))) continue;
                     f.SetValue(dst, CopyValue(f.GetValue(src), map, depth));
                 }
