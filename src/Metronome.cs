@@ -166,8 +166,14 @@ public class Metronome : MonoBehaviour
 
     float SemiquaverFraction { get { return semiquaverTime / SemiquaverSeconds; } }
 
-    // Seconds per tick at the current rhythm.
+    // Seconds per quaver at the tempo, whatever the rhythm.
     public float Interval
+    {
+        get { return Period(Rhythm.Quaver) * SemiquaverSeconds; }
+    }
+
+    // Seconds per tick at the current rhythm.
+    float TickSeconds
     {
         get { return globalRhythm == Rhythm.Halt ? 0f : Period(globalRhythm) * SemiquaverSeconds; }
     }
@@ -183,7 +189,7 @@ public class Metronome : MonoBehaviour
         {
             if (!IsTicking) return 0f;
             int ticksAfterThis = nextChange < rhythmChanges.Length ? ticksUntilChange - 1 : 0;
-            return (ticksAfterThis + 1f - TickFraction) * Interval;
+            return (ticksAfterThis + 1f - TickFraction) * TickSeconds;
         }
     }
 
@@ -212,7 +218,7 @@ public class Metronome : MonoBehaviour
         {
             return 0f;
         }
-        return Mathf.Clamp01(SecondsRemaining / (segmentTicks * Interval));
+        return Mathf.Clamp01(SecondsRemaining / (segmentTicks * TickSeconds));
     }
 
     public void RegisterOnTick(Beat beat)

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -87,6 +88,38 @@ public class MusicTests
         // Only the delay's tail is left, and it dies away.
         Assert.InRange(Rms(muted, 0f, 0.5f), 1e-4f, Rms(playing, 0.5f, 1f) * 0.5f);
         Assert.True(Rms(muted, 1.75f, 2f) < 1e-3f);
+    }
+
+    // Steps per second of the game's song in Running at tempo 120, counted on the drum pattern.
+    static float StepsPerSecond(Synthedestroyer synth)
+    {
+        object beatBox = typeof(Synthedestroyer).GetField("beatBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(synth);
+        FieldInfo stage = typeof(BeatBox).GetField("stage", BindingFlags.NonPublic | BindingFlags.Instance);
+        Render(1f);
+        int steps = 0;
+        object last = stage.GetValue(beatBox);
+        for (int f = 0; f < 120; ++f)
+        {
+            Render(1f / 60);
+            if (!stage.GetValue(beatBox).Equals(last)) ++steps;
+            last = stage.GetValue(beatBox);
+        }
+        return steps / 2f;
+    }
+
+    [Fact]
+    public void RhythmChangeHalvesOrDoublesTheStep()
+    {
+        Host.Reset();
+        Synthedestroyer synth = null;
+        GameStateManager gsm = Scene.Manager(GameStateManager.GameState.Running, g =>
+        {
+            g.synth = synth = g.gameObject.AddComponent<Synthedestroyer>();
+            synth.ticker = g.ticker;
+        });
+        Assert.Equal(4f, StepsPerSecond(synth));
+        gsm.ticker.GlobalRhythm = Metronome.Rhythm.Semiquaver;
+        Assert.Equal(8f, StepsPerSecond(synth));
     }
 
     static float[] Play(SoundDefinition sound, float rate, int samples, SynthVoice voice)
