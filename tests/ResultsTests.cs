@@ -54,7 +54,6 @@ public class ResultsTests
         sr.sprite = new Sprite { name = "gear" };
         widget.AddComponent<Conveyable>().MySprite = sr;
         ResourceManager.Get().Add("Gear", "Widgets", widget);
-        ResourceManager.Get().Add("EOGCrate", "EOG", CratePrefab());
 
         GameObject screen = Scene.Obj("ResultsScreen", null, true);
         screen.SetActive(false);
@@ -103,13 +102,21 @@ public class ResultsTests
         results.belt = belt;
         results.boss = boss;
         results.poses = poses;
+        results.cratePrefab = CratePrefab();
         boss.results = results;
         results.terminals = new[] { new IGResults.Terminal { widgetName = "Gear", maxCount = 5, quota = 3 } };
-        results.records = Enumerable.Range(0, goods + bads).Select(i => new IGResults.WidgetRecord { widgetName = "Gear", success = i >= bads }).ToList();
         rgo.SetActive(true);
         GameStateManager gsm = Scene.Manager(GameStateManager.GameState.PreGame, g => g.preGameDuration = 0f);
 
-        Host.Run(4f);
+        // The playfield delivers the shift's crates; full terminals end it.
+        Action<int, int> deliver = (good, bad) =>
+        {
+            Host.Run(1f);
+            Assert.True(GameStateManager.IsInGameRunning());
+            results.records.AddRange(Enumerable.Range(0, good + bad).Select(i => new IGResults.WidgetRecord { widgetName = "Gear", success = i >= bad }));
+            Host.Run(4f);
+        };
+        deliver(goods, bads);
         Assert.True(GameStateManager.IsInGameResults());
         Host.Run(20f);
 
@@ -132,5 +139,12 @@ public class ResultsTests
         Assert.Equal(won ? 2 : 0, gsm.saveData.LevelProg);
         Assert.Equal(stamp == "great" ? 1 : 0, gsm.saveData.GetPerfectProgression());
         Assert.Contains(Host.Log, l => l.Contains("] - LevelEnd\nlevel_name - A2\nlevel_idx - 1\nsuccess - " + won));
+
+        // A retry starts a fresh shift that ends on its own crates.
+        gsm.ChangeState(GameStateManager.GameState.PreGame);
+        deliver(bads, goods);
+        Host.Run(20f);
+        Assert.Equal(goods, belt.GarbageCount);
+        Assert.Equal(new[] { won, !won }, Host.Log.Where(l => l.Contains("] - LevelEnd")).Select(l => l.Contains("success - True")));
     }
 }

@@ -42,6 +42,8 @@ namespace GameStates
         public BossPoses boss;
         public WinLosePoses poses;
         public string cratePrefabName = "EOGCrate";
+        // The crate prefab, set by the scene; registered under cratePrefabName.
+        public GameObject cratePrefab;
         public Terminal[] terminals = new Terminal[0];
         public List<WidgetRecord> records = new List<WidgetRecord>();
 
@@ -56,6 +58,7 @@ namespace GameStates
         private void Awake()
         {
             _instance = this;
+            ResourceManager.Get().Add(cratePrefabName, "EOG", cratePrefab);
         }
 
         private void Start()
@@ -66,6 +69,11 @@ namespace GameStates
         private void OnGameStateChanged()
         {
             StopAllCoroutines();
+            // A new shift starts with no records.
+            if (GameStateManager.IsInPreGame())
+            {
+                records.Clear();
+            }
             if (screen != null)
             {
                 screen.SetActive(GameStateManager.IsInGameResults());
