@@ -179,9 +179,12 @@ public class SocialManager : MonoBehaviour {
     protected class EcoFriendlyAchievement : AchievementHolder {
         /// <summary>
         /// Timestamps of streak increments made since launch; only those later than the platform's
-        /// last report date count, so progress already reported is not added twice.
+        /// last report date and not yet folded into percentCompleted count, so progress already
+        /// reported is not added twice.
         /// </summary>
         protected List<DateTime> unlocksThisSession = new List<DateTime>();
+        // Unlocks that Increment has folded into this achievement's percentCompleted.
+        int folded;
         const int DaysOfNoTrash = 10;
 
 		public EcoFriendlyAchievement(string id) : base(id) {
@@ -202,11 +205,16 @@ public class SocialManager : MonoBehaviour {
             unlocksThisSession.Add(DateTime.Now);
             if (achievement != null) {
                 UpdateProgress(GetCurrentProgress() * 100d);
+                folded = unlocksThisSession.Count;
             }
+        }
+        public override void OnAchievementChanged(IAchievement newAchievement) {
+            // The platform's achievement holds none of the folds made into the old one.
+            folded = 0;
         }
         protected float GetCurrentProgress() {
             float additionalUnlocks = 0f;
-            for (int a = 0; a < unlocksThisSession.Count; a++) {
+            for (int a = folded; a < unlocksThisSession.Count; a++) {
                 if (DateTime.Compare(achievement.lastReportedDate, unlocksThisSession[a]) < 0) {
                     additionalUnlocks++;
                 }

@@ -45,10 +45,17 @@ public class AchievementsTests
         Assert.Equal(50d, sent["ACHIEVEMENT_ID_FINISH_WEEK_2"]);
         Assert.Equal(10d, sent["ACHIEVEMENT_ID_ECO_FRIENDLY"], 3);
         Assert.False(sent.ContainsKey("ACHIEVEMENT_ID_FINISH_FULL_END") || sent.ContainsKey("ACHIEVEMENT_ID_PERSISTENT"));
+        social.IncrementEcoAchievement();
+        Assert.Equal(20d, OnPlatform()["ACHIEVEMENT_ID_ECO_FRIENDLY"], 3);
 
-        // Signing in again takes the platform's achievements: the eco day reported counts once.
+        // Signing in again takes the platform's achievements: the eco days reported count once,
+        // and one made while signed out counts on top.
         social.SignIn();
-        Assert.Equal(1, social.GetAchievement(Ach.EcoFriendly).GetProgressCount());
+        Assert.Equal(2, social.GetAchievement(Ach.EcoFriendly).GetProgressCount());
+        PlayGamesPlatform.Instance.SignOut();
+        social.IncrementEcoAchievement();
+        social.SignIn();
+        Assert.Equal(3, social.GetAchievement(Ach.EcoFriendly).GetProgressCount());
         Assert.Equal(5, social.GetAchievement(Ach.FinishWeek2).GetProgressCount());
         int reports = Host.Log.FindAll(l => l.StartsWith("Log: Reporting achievement")).Count;
         social.TriggerAchievement(Ach.DVDCorner);
