@@ -224,10 +224,17 @@ public class OgmoRenderable : PooledMonoBehaviour {
 
 	/// <summary>
 	/// Poses squishPivot for the active tween. A looping tween wraps; any other ends on its last
-	/// pose and the tile goes back to Idle.
+	/// pose and the tile goes back to Idle. With no tween the tile rests: at the pivot, unrotated,
+	/// unscaled and opaque.
 	/// </summary>
 	protected void UpdateTween() {
 		if(activeTween == null) {
+			squishPivot.localPosition = pivot;
+			squishPivot.localRotation = Quaternion.identity;
+			squishPivot.localScale = Vector3.one;
+			Color rest = SpriteRend.color;
+			rest.a = 1.0f;
+			SpriteRend.color = rest;
 			return;
 		}
 

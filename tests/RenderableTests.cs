@@ -11,11 +11,15 @@ public class RenderableTests
     }
 
     [Fact]
-    public void TapTweenSquishesAroundItsPivotThenIdles()
+    public void TapTweenSquishesAroundItsPivotThenIdlesOrRestsWhenCutShort()
     {
         LogicCell cell = PlayfieldTests.MakeLevel(3, 3).playfield[1, 1];
         TweenDefinition tap = new TweenDefinition { Occasion = TweenDefinition.OccasionEnum.Tap, Pivot = new Vector2(0.5f, -1f), DurationInSeconds = 0.5f };
-        tap.TweenStack[0] = new TweenDefinition.Tween { Type = TweenDefinition.Tween.TweenTypeEnum.ScaleY, Easing = TweenDefinition.Tween.TweenEaseEnum.Linear, TweenRange = new Vector2(0.5f, 1f) };
+        tap.TweenStack = new[]
+        {
+            new TweenDefinition.Tween { Type = TweenDefinition.Tween.TweenTypeEnum.ScaleY, Easing = TweenDefinition.Tween.TweenEaseEnum.Linear, TweenRange = new Vector2(0.5f, 1f) },
+            new TweenDefinition.Tween { Type = TweenDefinition.Tween.TweenTypeEnum.Alpha, Easing = TweenDefinition.Tween.TweenEaseEnum.Linear, TweenRange = new Vector2(0f, 1f) }
+        };
         OgmoRenderable tile = PlayfieldTests.MakeTile<OgmoRenderable>(cell, 0, Frames(1, tap));
 
         cell.BroadcastRenderableEvent(TweenDefinition.OccasionEnum.Tap);
@@ -26,6 +30,16 @@ public class RenderableTests
         Host.Run(0.3f);
         Assert.Equal(TweenDefinition.OccasionEnum.Idle, tile.CurrentOccasion);
         Assert.Equal(1f, tile.squishPivot.localScale.y, 4);
+
+        // React has no tween: a tap cut short by it leaves the tile at rest.
+        cell.BroadcastRenderableEvent(TweenDefinition.OccasionEnum.Tap);
+        Host.Run(0.25f);
+        Assert.Equal(0.5f, tile.SpriteRend.color.a, 2);
+        cell.BroadcastRenderableEvent(TweenDefinition.OccasionEnum.React);
+        Host.Step();
+        Assert.Equal(Vector3.one, tile.squishPivot.localScale);
+        Assert.Equal(new Vector3(0.5f, -1f, 0f), tile.squishPivot.localPosition);
+        Assert.Equal(1f, tile.SpriteRend.color.a);
     }
 
     [Fact]
