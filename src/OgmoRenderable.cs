@@ -229,12 +229,7 @@ public class OgmoRenderable : PooledMonoBehaviour {
 	/// </summary>
 	protected void UpdateTween() {
 		if(activeTween == null) {
-			squishPivot.localPosition = pivot;
-			squishPivot.localRotation = Quaternion.identity;
-			squishPivot.localScale = Vector3.one;
-			Color rest = SpriteRend.color;
-			rest.a = 1.0f;
-			SpriteRend.color = rest;
+			Pose(Vector3.zero, Quaternion.identity, Vector3.one, 1.0f);
 			return;
 		}
 
@@ -249,16 +244,20 @@ public class OgmoRenderable : PooledMonoBehaviour {
 		Quaternion rot;
 		Vector3 scale;
 		tween.GetTransformation(t, out trans, out rot, out scale);
-		squishPivot.localPosition = (Vector3)pivot + trans;
-		squishPivot.localRotation = rot;
-		squishPivot.localScale = scale;
-		Color color = SpriteRend.color;
-		color.a = tween.GetAlpha(t);
-		SpriteRend.color = color;
+		Pose(trans, rot, scale, tween.GetAlpha(t));
 
 		if(finished) {
 			CurrentOccasion = TweenDefinition.OccasionEnum.Idle;
 		}
+	}
+
+	private void Pose(Vector3 trans, Quaternion rot, Vector3 scale, float alpha) {
+		squishPivot.localPosition = (Vector3)pivot + trans;
+		squishPivot.localRotation = rot;
+		squishPivot.localScale = scale;
+		Color color = SpriteRend.color;
+		color.a = alpha;
+		SpriteRend.color = color;
 	}
 
 	/// <summary>

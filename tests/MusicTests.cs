@@ -101,8 +101,9 @@ public class MusicTests
         for (int f = 0; f < 120; ++f)
         {
             Render(1f / 60);
-            if (!stage.GetValue(beatBox).Equals(last)) ++steps;
-            last = stage.GetValue(beatBox);
+            object now = stage.GetValue(beatBox);
+            if (!now.Equals(last)) ++steps;
+            last = now;
         }
         return steps / 2f;
     }
