@@ -254,17 +254,17 @@ public class BossPoses : MonoBehaviour
                 }
                 else if (trashCounter < maxMistakes)
                 {
-                    madSprites[0].target.SetActive(false);
+                    ResetSpritesFor(ref madSprites);
                     ShowSprite(madSprites[1]);
                 }
                 else if (trashCounter < (3 * maxMistakes) / 2)
                 {
-                    madSprites[1].target.SetActive(false);
+                    ResetSpritesFor(ref madSprites);
                     ShowSprite(madSprites[2]);
                 }
                 else
                 {
-                    madSprites[2].target.SetActive(false);
+                    ResetSpritesFor(ref madSprites);
                     ShowSprite(madSprites[3]);
                 }
             }

@@ -18,9 +18,10 @@ public class CloudDrift : MonoBehaviour {
     #region MONO BEHAVIOR
     private void OnEnable()
     {
-        // Random start offset of up to one full width so clouds do not line up; this runs before
-        // the null check in Update.
-        AddHorizontal(Random.value);
+        // Random start offset of up to one full width so clouds do not line up.
+        if (null != target) {
+            AddHorizontal(Random.value);
+        }
     }
 
     private void Update()

@@ -35,9 +35,8 @@ public class CutsceneInputEater : MonoBehaviour
 
     public void OnPointerClick(PointerEventData eventData)
     {
-        // A click also registers as a press, and its id stays listed until a later up event for
-        // it.
-        OnPointerDown(eventData);
+        // A click comes after its up event, so it is only taken, not counted as a press.
+        eventData.Use();
     }
     #endregion
 }

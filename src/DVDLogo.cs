@@ -43,8 +43,9 @@ public class DVDLogo : MonoBehaviour
 
     void OnEnable()
     {
-        //each time we enable, reset.
-        insets.Set((parentRect.rect.width - dims.x) / 2.0f, (parentRect.rect.height - dims.y) / 2.0f);
+        //each time we enable, reset. Before Start has found an unassigned parent, Start sets them.
+        if (parentRect != null)
+            insets.Set((parentRect.rect.width - dims.x) / 2.0f, (parentRect.rect.height - dims.y) / 2.0f);
         // Only the insets and counter reset here; the direction flags keep their last values.
         counter = 0;
     }

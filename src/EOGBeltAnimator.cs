@@ -81,6 +81,7 @@ public class EOGBeltAnimator : MonoBehaviour
         StopAllCoroutines();
         cratesToShow.Clear();
         activeCrates.Clear();
+        badCrates.Clear();
     }
 
     public System.Collections.IEnumerator Fire()

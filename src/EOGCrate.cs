@@ -201,8 +201,8 @@ public class EOGCrate : PooledMonoBehaviour
 
     public void PlaySoundAndEffects(bool isSuccess)
     {
-        // A missing success or failure clip returns early, so the particles for that outcome are
-        // skipped too. Without an AudioSource the particles still play.
+        // A missing success or failure clip only skips the sound; the particles still play, as they
+        // do without an AudioSource.
         AudioSource source = GetComponent<AudioSource>();
         if (source != null)
         {
@@ -221,11 +221,13 @@ public class EOGCrate : PooledMonoBehaviour
             else
             {
                 Debug.LogWarning("Crate is missing a sound for " + (isSuccess ? "Success" : "Failure") + "!");
-                return;
             }
 
-            source.clip = toPlay;
-            source.Play();
+            if (toPlay != null)
+            {
+                source.clip = toPlay;
+                source.Play();
+            }
         }
 
         if (isSuccess)
@@ -291,19 +293,19 @@ public class EOGCrate : PooledMonoBehaviour
     }
 
     /// <summary>
-    /// Unlike OnSpawn, this does not check the emitters for null, so both must be assigned.
+    /// Like OnSpawn, an emitter may be left unassigned.
     /// </summary>
     public override void OnRecycle()
     {
         StopAllCoroutines();
 
-        if (posEmitter.isPlaying)
+        if (posEmitter && posEmitter.isPlaying)
         {
             posEmitter.Clear();
             posEmitter.Stop();
         }
 
-        if (negEmitter.isPlaying)
+        if (negEmitter && negEmitter.isPlaying)
         {
             negEmitter.Clear();
             negEmitter.Stop();

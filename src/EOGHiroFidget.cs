@@ -97,7 +97,7 @@ public class EOGHiroFidget : MonoBehaviour
                     }
                     else
                     {
-                        float step = Mathf.Clamp01((timer - keys[i].startTime) / keys[i].duration);
+                        float step = Ease.EnumToFunc(keys[i].ease)(Mathf.Clamp01((timer - keys[i].startTime) / keys[i].duration), 0.0f, 1.0f, 1.0f);
                         xform.anchoredPosition = Vector2.LerpUnclamped(keys[i].startPos, keys[i].endPos, step);
                     }
                     // Only the first matching key is applied, so overlapping keys resolve to the

@@ -43,7 +43,10 @@ public class FloatIn : MonoBehaviour
 
     public bool IsDone()
     {
-        return timer >= durationInSeconds;
+        // Done once the delay and the animation have both run; Update may leave the timer a hair
+        // short of the end, when the last step is too small to count.
+        float end = durationInSeconds + startTimeOffset;
+        return timer >= end || Mathf.Approximately(timer, end);
     }
 
     private void OnGameReset()

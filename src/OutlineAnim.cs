@@ -35,7 +35,8 @@ public class OutlineAnim : MonoBehaviour
         // Adding the offset delays the effective start, because t stays clamped at 0 until the
         // timer falls below duration.
         timer = duration + offset;
-        // Only the alpha is replaced; the RGB cached in Start is kept.
+        // Only the alpha is replaced; the graphic's RGB is kept, even before Start has cached it.
+        cachedColor = MyGraphic.color;
         cachedColor.a = alphaCurve.Evaluate(0f);
         MyGraphic.color = cachedColor;
     }

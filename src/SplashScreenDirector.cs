@@ -130,9 +130,8 @@ public class SplashScreenDirector : MonoBehaviour
             float fadeT = Mathf.Clamp01(timer / kickAtSecond);
             if (timer >= attackAtSecond)
             {
-                // Past the attack the value rises above 1, and Color.Lerp clamps it, so the
-                // overlap stays white.
-                fadeT = 1f - ((attackAtSecond - timer) / 0.1f);
+                // Past the attack the overlap fades out over 0.1 s.
+                fadeT = 1f - ((timer - attackAtSecond) / 0.1f);
             }
             textOverlap.color = Color.Lerp(Color.clear, Color.white, fadeT);
         }

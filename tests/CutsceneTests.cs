@@ -115,12 +115,15 @@ public class CutsceneTests
         Assert.False(GameStateManager.IsInCutscene());
         Assert.True(gsm.saveData.IsCutsceneUnlocked(GameStateManager.UnlockedCutscenesEnum.OkayEnding));
 
-        // Pointers held on the cutscene are tracked until each one is let go.
+        // Pointers held on the cutscene are tracked until each one is let go; the click that
+        // follows a release holds nothing.
         Host.Pointer(ui, PointerEvent.Down, new PointerEventData { pointerId = 1 });
-        Host.Pointer(ui, PointerEvent.Click, new PointerEventData { pointerId = 2 });
+        Host.Pointer(ui, PointerEvent.Down, new PointerEventData { pointerId = 2 });
         Host.Pointer(ui, PointerEvent.Up, new PointerEventData { pointerId = 1 });
+        Host.Pointer(ui, PointerEvent.Click, new PointerEventData { pointerId = 1 });
         Assert.True(eater.IsDown());
         Host.Pointer(ui, PointerEvent.Up, new PointerEventData { pointerId = 2 });
+        Host.Pointer(ui, PointerEvent.Click, new PointerEventData { pointerId = 2 });
         Assert.False(eater.IsDown());
     }
 }

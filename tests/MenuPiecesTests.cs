@@ -120,7 +120,6 @@ public class MenuPiecesTests
         logo.gameObject.SetActive(false);
         DVDLogo dvd = logo.gameObject.AddComponent<DVDLogo>();
         dvd.rect = logo;
-        dvd.parentRect = (RectTransform)logo.parent;
         dvd.speed = 100f;
         logo.gameObject.SetActive(true);
         SocialManager.AchievementHolder corner() => gsm.social.GetAchievement(SocialManager.AchievementEnum.DVDCorner);

@@ -17,7 +17,8 @@ public class ResultsTests
         return pair;
     }
 
-    static GameObject CratePrefab()
+    // A crate for shifts with no failures may leave its failure particles out.
+    static GameObject CratePrefab(bool failParticles)
     {
         GameObject go = Scene.Obj("EOGCrate", null, true);
         go.SetActive(false);
@@ -25,7 +26,7 @@ public class ResultsTests
         go.AddComponent<AudioSource>();
         Scene.Set(crate, "crateSprite", Scene.Obj("Crate", go.transform, true).AddComponent<Image>());
         Scene.Set(crate, "spritePOI", Scene.Obj("Contents", go.transform, true).AddComponent<Image>());
-        foreach (string emitter in new[] { "posEmitter", "negEmitter" })
+        foreach (string emitter in failParticles ? new[] { "posEmitter", "negEmitter" } : new[] { "posEmitter" })
         {
             ParticleSystem ps = Scene.Obj(emitter, go.transform).AddComponent<ParticleSystem>();
             ps.duration = 0.3f;
@@ -91,6 +92,9 @@ public class ResultsTests
         boss.walkAwaySprites = new[] { Pair(boss.transform), Pair(boss.transform) };
         boss.rummageSprite = Pair(boss.transform);
         boss.yellingSprite = Pair(boss.transform);
+        FloatIn label = Scene.Rect("Label", screen.transform, 100, 20).gameObject.AddComponent<Image>().gameObject.AddComponent<FloatIn>();
+        label.gameObject.SetActive(false);
+        label.startTimeOffset = 1f;
         WinLosePoses poses = Scene.Obj("Hiro", screen.transform).AddComponent<WinLosePoses>();
         poses.successSprites = Enumerable.Range(0, 2).Select(i => new WinLosePoses.HiroPair { target = Pair(poses.transform).target, OnSpriteReveal = new UnityEvent() }).ToArray();
         poses.failSprites = Enumerable.Range(0, 2).Select(i => new WinLosePoses.HiroPair { target = Pair(poses.transform).target, OnSpriteReveal = new UnityEvent() }).ToArray();
@@ -102,7 +106,7 @@ public class ResultsTests
         results.belt = belt;
         results.boss = boss;
         results.poses = poses;
-        results.cratePrefab = CratePrefab();
+        results.cratePrefab = CratePrefab(bads > 0);
         boss.results = results;
         results.terminals = new[] { new IGResults.Terminal { widgetName = "Gear", maxCount = 5, quota = 3 } };
         rgo.SetActive(true);
@@ -118,6 +122,12 @@ public class ResultsTests
         };
         deliver(goods, bads);
         Assert.True(GameStateManager.IsInGameResults());
+        // A label shown on the results floats in after its delay.
+        label.gameObject.SetActive(true);
+        Host.Run(2.5f);
+        Assert.False(label.IsDone());
+        Host.Run(1f);
+        Assert.True(label.IsDone());
         Host.Run(20f);
 
         bool won = stamp != "bad";
@@ -140,11 +150,16 @@ public class ResultsTests
         Assert.Equal(stamp == "great" ? 1 : 0, gsm.saveData.GetPerfectProgression());
         Assert.Contains(Host.Log, l => l.Contains("] - LevelEnd\nlevel_name - A2\nlevel_idx - 1\nsuccess - " + won));
 
-        // A retry starts a fresh shift that ends on its own crates.
-        gsm.ChangeState(GameStateManager.GameState.PreGame);
-        deliver(bads, goods);
+        // A retry starts a fresh shift that ends on its own crates, even after a shift left while
+        // its bad crates were on the way to the can.
+        for (int shift = 0; shift < 2; shift++)
+        {
+            gsm.ChangeState(GameStateManager.GameState.PreGame);
+            deliver(bads, goods);
+            for (int f = 0; f < 1200 && shift == 0 && !belt.HasBadCrates(); f++) Host.Step();
+        }
         Host.Run(20f);
         Assert.Equal(goods, belt.GarbageCount);
-        Assert.Equal(new[] { won, !won }, Host.Log.Where(l => l.Contains("] - LevelEnd")).Select(l => l.Contains("success - True")));
+        Assert.Equal(new[] { won, !won, !won }, Host.Log.Where(l => l.Contains("] - LevelEnd")).Select(l => l.Contains("success - True")));
     }
 }

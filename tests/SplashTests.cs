@@ -33,6 +33,10 @@ public class SplashTests
         d.faders = new Graphic[] { Ui<Image>("Fader", canvas) };
         d.outlinesGO = Ui<RectTransform>("Outlines", canvas).gameObject;
         d.outlinesGO.SetActive(false);
+        // An outline that another script plays as soon as it is added, before its Start.
+        Image outline = Ui<Image>("Outline", d.outlinesGO.transform);
+        outline.color = Color.red;
+        outline.gameObject.AddComponent<OutlineAnim>().Play();
         Fling shape = Ui<Fling>("Shape", canvas);
         shape.endAnchor = new Vector2(0.25f, 0.25f);
         d.shapes = new Fling[] { shape };
@@ -57,6 +61,8 @@ public class SplashTests
         Fling shape = d.shapes[0];
         Host.Step();
         Assert.True(d.outlinesGO.activeSelf && d.source.isPlaying);
+        Image outline = d.outlinesGO.GetComponentInChildren<Image>();
+        Assert.Equal((1f, 0f, 0f), (outline.color.r, outline.color.g, outline.color.b));
         Host.Run(d.kickAtSecond - 0.45f);
         Assert.True(d.sparkle.isAnimating);
         Assert.False(shape.animating);

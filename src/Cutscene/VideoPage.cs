@@ -295,6 +295,8 @@ namespace Cutscene {
                 // On the last panel the page is destroyed and the next one promoted; otherwise it
                 // only steps one panel.
                 if(this.CurrentPage.IsPageDone()) {
+                    // The outgoing page's target volume becomes the promoted page's starting volume.
+                    this.previousBackingVolume = this.currentPage.easeVolumeTo;
                     Destroy(this.currentPage.gameObject);
 
                     this.currentPage = null;
@@ -342,10 +344,17 @@ namespace Cutscene {
         }
 
         /// <summary>
-        /// Removes both pages and empties the queue; a load still in progress is not stopped.
+        /// Removes both pages, stops any load still in progress and empties the queue.
         /// </summary>
         public void Skip()
         {
+            // Before initialisation no page loads, and Initialize must run on.
+            if (this.isAssetBundleManagerInitialized) {
+                StopAllCoroutines();
+                this.currentAsset = null;
+                this.nextAsset = null;
+            }
+
             if (null != this.currentPage) {
                 Destroy(this.currentPage.gameObject);
                 this.currentPage = null;
