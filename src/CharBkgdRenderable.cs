@@ -51,9 +51,9 @@ public class CharBkgdRenderable : OgmoRenderable {
 		}
 
         float timerT = Mathf.Clamp01(doorTimer / doorDuration);
-        // Frames only update while the timer moves inside the range, so a settled door stops
-        // forcing frames.
-        if((IsDoorOpen && doorTimer <= doorDuration) || (!IsDoorOpen && doorTimer >= 0.0f)) {
+        // Frames only update while the timer moves inside the range or leaves it this frame, so the
+        // door settles on its end frame and then stops forcing frames.
+        if((IsDoorOpen && doorTimer - Time.deltaTime <= doorDuration) || (!IsDoorOpen && doorTimer + Time.deltaTime >= 0.0f)) {
             Frame = Mathf.RoundToInt(timerT * (spriteDefs[ActiveSprite].sprites.Length - 1));
         }
     }

@@ -62,11 +62,12 @@ public class FilteredDelay
 	
 	public void SetSampleRate( int newSampleRate )
 	{
-		// For example, 48000 Hz gives 12000 * 48000 / 24000 = 24000 samples; the int product stays
-		// in range for normal sample rates.
-		int bufLen = desiredBufferLength * newSampleRate / 24000;
+		// For example, 48000 Hz gives 12000 * 48000 / 24000 = 24000 samples; the product is taken
+		// in long, as 192000 Hz would overflow an int.
+		int bufLen = (int)(desiredBufferLength * (long)newSampleRate / 24000);
 		
 		bufferLength = bufLen;
+		readWriteIndex = 0;
 		
 		bufferLeft = new float[bufLen];
 		bufferRight = new float[bufLen];

@@ -264,19 +264,20 @@ public class LogicCell : System.IEquatable<LogicCell>
     }
 
     /// <summary>
-    /// If only one side knows a door, that side is used. If both do, ties go East.
+    /// If only one side knows a door, that side is used; a side off the grid knows none. If both
+    /// do, ties go East.
     /// </summary>
     protected void FindClosestDoor()
     {
         LogicCell eastCell = GetNeighbour(DirectionEnum.East);
         LogicCell westCell = GetNeighbour(DirectionEnum.West);
         
-        if (eastCell.distOfClosestDoor < 0 || westCell.distOfClosestDoor < 0) {
-            if (westCell.distOfClosestDoor >= 0)
+        if (eastCell == null || westCell == null || eastCell.distOfClosestDoor < 0 || westCell.distOfClosestDoor < 0) {
+            if (westCell != null && westCell.distOfClosestDoor >= 0)
             {
                 UpdateClosestDoor(DirectionEnum.West, westCell.distOfClosestDoor + 1);
             }
-            else if (eastCell.distOfClosestDoor >= 0)
+            else if (eastCell != null && eastCell.distOfClosestDoor >= 0)
             {
                 UpdateClosestDoor(DirectionEnum.East, eastCell.distOfClosestDoor + 1);
             }
@@ -525,7 +526,7 @@ public class LogicCell : System.IEquatable<LogicCell>
             return 1.0f;
         }
 
-        float val = blockDirTicker + (myBeat.CurrentTempo > 0 ? (1.0f - myBeat.GetRemainingTime()) : 0.0f);
+        float val = blockDirTicker - (myBeat.CurrentTempo > 0 ? (1.0f - myBeat.GetRemainingTime()) : 0.0f);
         // This divides by the duration set in BlockForBeats, not the max that IncBlockForBeats
         // extends.
         return Mathf.Clamp01(val / (float)blockDirDuration);

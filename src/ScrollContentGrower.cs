@@ -55,7 +55,7 @@ public class ScrollContentGrower : MonoBehaviour
 
         if (oneItemPerSlide)
         {
-            RectTransform childContents = contentsRectXform.GetChild(Mathf.Clamp(idx - 1, 0, contentsRectXform.childCount - 1)) as RectTransform;
+            RectTransform childContents = contentsRectXform.childCount == 0 ? null : contentsRectXform.GetChild(Mathf.Clamp(idx - 1, 0, contentsRectXform.childCount - 1)) as RectTransform;
             // Slide offsets are negative: with a 100 cell, idx 2 and an 80-wide previous child, x
             // = -200 - 40 = -240.
             if (axisOfInterest == RectTransform.Axis.Horizontal)
@@ -68,20 +68,22 @@ public class ScrollContentGrower : MonoBehaviour
         else
         {
             cellSize /= 2;
-            float prevSize = 0;
-            for (int i = 0; i < Mathf.Clamp(idx, 0, contentsRectXform.childCount - 1); ++i)
+            // Where RefreshPositioning puts the item: half a cell, then each earlier item's extent
+            // plus half a cell.
+            float prevSize = cellSize;
+            for (int i = 0; i <= Mathf.Min(idx, contentsRectXform.childCount - 1); ++i)
             {
                 RectTransform childXform = contentsRectXform.GetChild(i) as RectTransform;
                 float ord = childXform.GetSiblingIndex();
 
                 if (axisOfInterest == RectTransform.Axis.Horizontal)
                 {
-                    position.x += (ord * prevSize) + cellSize;
+                    position.x += prevSize;
                     prevSize = childXform.rect.width + cellSize;
                 }
                 else
                 {
-                    position.y += (ord * prevSize) + cellSize;
+                    position.y += prevSize;
                     prevSize = childXform.rect.height + cellSize;
                 }
             }
@@ -116,15 +118,15 @@ public class ScrollContentGrower : MonoBehaviour
             }
             else if (axisOfInterest == RectTransform.Axis.Horizontal)
             {
-                // ord equals i here, so the offset is the index times the previous child's extent
-                // plus half a cell; with 50 and 80-wide children, x runs 50, 180, 310.
-                position.Set(ord * prevSize + cellSize, 0);
-                prevSize = childXform.rect.width + cellSize;
+                // prevSize sums the earlier children's extents, each plus half a cell; with 50 and
+                // 80-wide children, x runs 50, 180, 310.
+                position.Set(prevSize + cellSize, 0);
+                prevSize += childXform.rect.width + cellSize;
             }
             else
             {
-                position.Set(0, ord * prevSize + cellSize);
-                prevSize = childXform.rect.height + cellSize;
+                position.Set(0, prevSize + cellSize);
+                prevSize += childXform.rect.height + cellSize;
             }
 
             childXform.anchoredPosition = position;

@@ -138,7 +138,7 @@ public class Synthedestroyer : MonoBehaviour
 		// Beat length is scaled by the rhythm multiplier; for example, at 0.5 a beat of 6000
 		// becomes 3000 samples per channel.
 		int sampsPCPB = (int)(samplesPerChannelPerBeat*samplesPerChannelPerBeatMultiplier);
-		float sampsPCPBRecip = ((float)samplesPerChannelPerBeat)/(6000f*samplesPerChannelPerBeatMultiplier);
+		float sampsPCPBRecip = ((float)samplesPerChannelPerBeat*samplesPerChannelPerBeatMultiplier)/6000f;
 		
 		float musicGain = gain;
 		

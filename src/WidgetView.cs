@@ -36,6 +36,13 @@ public class WidgetView : MonoBehaviour {
             {
                 if (contentPrefab != null && scrollContent != null)
                 {
+                    // A reload rebuilds the list, so the items made for the old data go first.
+                    foreach (var item in widgetList)
+                    {
+                        scrollContent.RemoveFromContent(item.transform);
+                        Destroy(item.gameObject);
+                    }
+                    widgetList.Clear();
                     foreach (var node in editorState.mergeData.currentMergeData.Widgets)
                     {
                         var sprite = editorState.mergeData.FindSpriteWithName(node.SpriteName);

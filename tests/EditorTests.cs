@@ -91,6 +91,26 @@ public class EditorTests
             Assert.Null(editor.cursor.sprite);
             Assert.Equal(0f, editor.cursor.GetComponent<CanvasGroup>().alpha);
 
+            // Merge data loaded again rebuilds the list in place.
+            editor.mergeData.currentMergeData = null;
+            Host.Step();
+            editor.mergeData.LoadMergeData("Levels/A2_Split_Hard/MergeOrder");
+            Host.Step();
+            Assert.Equal(6, content.childCount);
+            Assert.NotSame(bolt, content.GetChild(2).GetComponent<WidgetViewItem>());
+
+            // Items of other widths pack one after another, and each is found where it was put.
+            ScrollContentGrower grower = content.GetComponent<ScrollContentGrower>();
+            ((RectTransform)content.GetChild(0)).sizeDelta = new Vector2(200f, 80f);
+            grower.AddToContent(Ui("Extra", null, 80f, 80f));
+            Assert.Equal(430f, ((RectTransform)content.GetChild(2)).anchoredPosition.x, 3);
+            for (int i = 0; i < 7; i++) Assert.Equal(((RectTransform)content.GetChild(i)).anchoredPosition, grower.GetPositionAtIdx(i));
+            Assert.Equal(((RectTransform)content.GetChild(6)).anchoredPosition, grower.GetLastItemPosition());
+            ScrollContentGrower slides = Ui("Slides", null, 0f, 100f).gameObject.AddComponent<ScrollContentGrower>();
+            slides.oneItemPerSlide = true;
+            Host.Step();
+            Assert.Equal(Vector2.zero, slides.GetLastItemPosition());
+
             editor.doTheThing = true;
             Host.Run(2f / 60f);
             Assert.True(File.Exists(saved));

@@ -88,6 +88,11 @@ public class MusicTests
         // Only the delay's tail is left, and it dies away.
         Assert.InRange(Rms(muted, 0f, 0.5f), 1e-4f, Rms(playing, 0.5f, 1f) * 0.5f);
         Assert.True(Rms(muted, 1.75f, 2f) < 1e-3f);
+
+        // A high but common output rate.
+        PlayerPrefs.SetFloat("MusicVolume", 0.5f);
+        synth.SetSampleRate(192000);
+        Assert.True(Rms(Render(0.5f), 0.1f, 0.5f) > 1e-3f);
     }
 
     // Steps per second of the game's song in Running at tempo 120, counted on the drum pattern.
@@ -108,6 +113,23 @@ public class MusicTests
         return steps / 2f;
     }
 
+    static float noteVolume;
+
+    // Samples that one drum hit lasts, the song's own notes silenced through its UI volume.
+    static int NoteSamples(Synthedestroyer synth)
+    {
+        Render(3f);
+        SoundDefinition kick = SoundDefinition.GetPresetSoundDefinition(SoundDefinition.Preset.bassDrum);
+        kick.priority = 1000;
+        noteVolume = 1f;
+        synth.PlaySoundMusic(kick);
+        noteVolume = 0f;
+        float[] s = Render(0.45f);
+        float peak = 0f;
+        foreach (float x in s) peak = Math.Max(peak, Math.Abs(x));
+        return Array.FindLastIndex(s, x => Math.Abs(x) > peak * 1e-3f) / 2;
+    }
+
     [Fact]
     public void RhythmChangeHalvesOrDoublesTheStep()
     {
@@ -119,8 +141,12 @@ public class MusicTests
             synth.ticker = g.ticker;
         });
         Assert.Equal(4f, StepsPerSecond(synth));
+        synth.PlaySong(Synthedestroyer.SongEnum.gameplay_one, () => noteVolume);
+        int quaverNote = NoteSamples(synth);
         gsm.ticker.GlobalRhythm = Metronome.Rhythm.Semiquaver;
         Assert.Equal(8f, StepsPerSecond(synth));
+        // Notes keep their length in steps, so they are half as long.
+        Assert.InRange(NoteSamples(synth), quaverNote * 0.4f, quaverNote * 0.6f);
     }
 
     static float[] Play(SoundDefinition sound, float rate, int samples, SynthVoice voice)

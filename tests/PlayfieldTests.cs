@@ -91,10 +91,13 @@ public class PlayfieldTests
         f[3, 2].NavState = LogicCell.NavTileEnum.Walkable;
         f[3, 1].NavState = LogicCell.NavTileEnum.Portal;
         f[5, 1].NavState = LogicCell.NavTileEnum.Portal;
+        // The last column has no east neighbour.
+        f[8, 2].NavState = LogicCell.NavTileEnum.Walkable;
 
         // Going up: a portal above is closer, so head for the row's nearest door.
         Assert.Equal(LogicCell.DirectionEnum.West, f[3, 2].DirToGetToCell(f[6, 0]));
         Assert.Equal(LogicCell.DirectionEnum.East, f[5, 2].DirToGetToCell(f[2, 0]));
+        Assert.Equal(LogicCell.DirectionEnum.West, f[8, 2].DirToGetToCell(f[2, 0]));
         // No portal below: along the row only.
         Assert.Equal(LogicCell.DirectionEnum.East, f[3, 2].DirToGetToCell(f[6, 3]));
         Assert.Equal(LogicCell.DirectionEnum.Idle, f[3, 3].DirToGetToCell(f[6, 3]));
@@ -107,7 +110,11 @@ public class PlayfieldTests
         cell.BlockForBeats(2, LogicCell.DirectionEnum.East);
         Assert.True(cell.IsBlocking);
         // It joins on the quaver at 0.25 s, counts beats at 0.5 and 0.75 and leaves at 1 s.
-        Host.Run(0.85f);
+        Host.Run(0.6f);
+        // Past the first beat, 1.4 of 2 beats are gone and 0.6 are left.
+        Assert.Equal(0.7f, cell.GetBlockDirTimeNormalized(), 3);
+        Assert.Equal(0.3f, cell.GetRemainingBlockDirTimeNormalized(), 3);
+        Host.Run(0.25f);
         Assert.True(cell.IsBlocking);
         Host.Run(0.3f);
         Assert.False(cell.IsBlocking);
