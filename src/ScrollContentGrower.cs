@@ -74,7 +74,6 @@ public class ScrollContentGrower : MonoBehaviour
             for (int i = 0; i <= Mathf.Min(idx, contentsRectXform.childCount - 1); ++i)
             {
                 RectTransform childXform = contentsRectXform.GetChild(i) as RectTransform;
-                float ord = childXform.GetSiblingIndex();
 
                 if (axisOfInterest == RectTransform.Axis.Horizontal)
                 {
@@ -107,7 +106,6 @@ public class ScrollContentGrower : MonoBehaviour
         for (int i = 0; i < contentsRectXform.childCount; ++i)
         {
             RectTransform childXform = contentsRectXform.GetChild(i) as RectTransform;
-            float ord = childXform.GetSiblingIndex();
 
             if (oneItemPerSlide)
             {

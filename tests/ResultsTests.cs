@@ -152,12 +152,11 @@ public class ResultsTests
 
         // A retry starts a fresh shift that ends on its own crates, even after a shift left while
         // its bad crates were on the way to the can.
-        for (int shift = 0; shift < 2; shift++)
-        {
-            gsm.ChangeState(GameStateManager.GameState.PreGame);
-            deliver(bads, goods);
-            for (int f = 0; f < 1200 && shift == 0 && !belt.HasBadCrates(); f++) Host.Step();
-        }
+        gsm.ChangeState(GameStateManager.GameState.PreGame);
+        deliver(bads, goods);
+        for (int f = 0; f < 1200 && !belt.HasBadCrates(); f++) Host.Step();
+        gsm.ChangeState(GameStateManager.GameState.PreGame);
+        deliver(bads, goods);
         Host.Run(20f);
         Assert.Equal(goods, belt.GarbageCount);
         Assert.Equal(new[] { won, !won, !won }, Host.Log.Where(l => l.Contains("] - LevelEnd")).Select(l => l.Contains("success - True")));
