@@ -53,7 +53,7 @@ public class ResourceManager : MonoBehaviour
             }
             if (obj == null)
             {
-                obj = GameObject.Instantiate(prefabs[prefabName]) as GameObject;
+                obj = GameObject.Instantiate(prefabs[prefabName]);
                 obj.name = prefabName;
             }
 

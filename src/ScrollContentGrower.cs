@@ -199,7 +199,7 @@ public class ScrollContentGrower : MonoBehaviour
             return;
 
         // The child is moved to the scene root, not destroyed; the caller owns it afterwards.
-        xForm.transform.SetParent(null);
+        xForm.SetParent(null);
 
         RefreshPositioning();
     }
@@ -216,8 +216,8 @@ public class ScrollContentGrower : MonoBehaviour
             for (int i = 0; i < contentsRectXform.childCount; ++i)
             {
                 var pos = GetPositionAtIdx(i);
-                var temp = contentsRectXform.localToWorldMatrix.MultiplyPoint(new Vector3(-pos.x, pos.y));
-                Debug.DrawLine(temp + Vector3.up * 5, temp - Vector3.up * 5, Color.red);
+                var worldPos = contentsRectXform.localToWorldMatrix.MultiplyPoint(new Vector3(-pos.x, pos.y));
+                Debug.DrawLine(worldPos + Vector3.up * 5, worldPos - Vector3.up * 5, Color.red);
             }
         }
     }

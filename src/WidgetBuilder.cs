@@ -155,7 +155,7 @@ public class WidgetBuilder : MonoBehaviour {
 
         // Make the prefabs
         foreach(WidgetNodeData data in currentMergeData.Widgets) {
-			newPrefab = GameObject.Instantiate(baseWidgetPrefab) as GameObject;
+			newPrefab = GameObject.Instantiate(baseWidgetPrefab);
 			newWidget = BuildWidgetUsingData(newPrefab, data);
 			newPrefab.name = newWidget.WidgetName;
 
@@ -253,9 +253,9 @@ public class WidgetBuilder : MonoBehaviour {
 					}
 
 					NodeData otherMergable = GetOtherWidget(mergeNode, outputSocket);
-					NodeData mergedPrefab = GetOutputWidget(mergeNode);
+					NodeData mergedWidget = GetOutputWidget(mergeNode);
 
-					newWidget.Mergables[m++] = new MergeStep(otherMergable.Name, mergedPrefab.Name);
+					newWidget.Mergables[m++] = new MergeStep(otherMergable.Name, mergedWidget.Name);
 
 				} else if(outputConnection.Name[0] == 'W') { // WidgetNode
 
