@@ -26,7 +26,7 @@ public class Conveyable : MonoBehaviour {
 		}
 	}
 
-	public LogicCell GetActivceCell() {
+	public LogicCell GetActiveCell() {
 		return activeCell;
 	}
 

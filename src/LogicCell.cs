@@ -473,12 +473,12 @@ public class LogicCell : System.IEquatable<LogicCell>
         }
     }
 
-    private void WaitForMetronomeToStart(Metronome myBeat)
+    private void WaitForMetronomeToStart(Metronome ticker)
     {
         isWaitingToStart = false;
     }
 
-    private void WaitForMetronomeToStop(Metronome myBeat)
+    private void WaitForMetronomeToStop(Metronome ticker)
     {
         isWaitingToStop = false;
     }
@@ -503,8 +503,8 @@ public class LogicCell : System.IEquatable<LogicCell>
         }
 
         // Example: max 4, ticker 3 and GetRemainingTime 0.25 give (1 + 0.75) / 4 = 0.4375.
-        float val = blockDirMaxTicks - blockDirTicker + (myBeat.CurrentTempo > 0 ? (1.0f - myBeat.GetRemainingTime()) : 0.0f);
-        return Mathf.Clamp01(val / (float)blockDirMaxTicks);
+        float elapsedTicks = blockDirMaxTicks - blockDirTicker + (myBeat.CurrentTempo > 0 ? (1.0f - myBeat.GetRemainingTime()) : 0.0f);
+        return Mathf.Clamp01(elapsedTicks / blockDirMaxTicks);
     }
 
     public float GetRemainingBlockDirTimeNormalized()
@@ -526,10 +526,10 @@ public class LogicCell : System.IEquatable<LogicCell>
             return 1.0f;
         }
 
-        float val = blockDirTicker - (myBeat.CurrentTempo > 0 ? (1.0f - myBeat.GetRemainingTime()) : 0.0f);
+        float remainingTicks = blockDirTicker - (myBeat.CurrentTempo > 0 ? (1.0f - myBeat.GetRemainingTime()) : 0.0f);
         // This divides by the duration set in BlockForBeats, not the max that IncBlockForBeats
         // extends.
-        return Mathf.Clamp01(val / (float)blockDirDuration);
+        return Mathf.Clamp01(remainingTicks / blockDirDuration);
     }
 
     public void ClearDirs()
@@ -876,9 +876,9 @@ public class LogicCell : System.IEquatable<LogicCell>
         {
             if (lastEnteredWidget != null && newEnteredWidget.WidgetID != lastEnteredWidget.WidgetID)
             {
-                if (newEnteredWidget != null && newEnteredWidget.Motion != null && newEnteredWidget.Motion.GetActivceCell() != null) {
-                    if (lastEnteredWidget != null && lastEnteredWidget.Motion != null && lastEnteredWidget.Motion.GetActivceCell() != null) {
-                        if (lastEnteredWidget.Motion.GetActivceCell().Equals(newEnteredWidget.Motion.GetActivceCell())) {
+                if (newEnteredWidget != null && newEnteredWidget.Motion != null && newEnteredWidget.Motion.GetActiveCell() != null) {
+                    if (lastEnteredWidget != null && lastEnteredWidget.Motion != null && lastEnteredWidget.Motion.GetActiveCell() != null) {
+                        if (lastEnteredWidget.Motion.GetActiveCell().Equals(newEnteredWidget.Motion.GetActiveCell())) {
                             lastEnteredWidget.TriggerTrash(newEnteredWidget.gameObject);
                             newEnteredWidget = null;
                             return;

@@ -34,7 +34,7 @@ namespace Cutscene {
                 return this.beat;
             }
         }
-        protected void OnBeat(Metronome rhs)
+        protected void OnBeat(Metronome metronome)
         {
             // A tap only sets the flag; the move itself happens on the next beat so it lands on
             // the rhythm.
@@ -145,7 +145,7 @@ namespace Cutscene {
         protected IEnumerator InstantiateCurrentGameObjectAsync(string assetBundleName, string assetName)
         {
             // Used only to log how long the load took.
-            float timer = Time.realtimeSinceStartup;
+            float startTime = Time.realtimeSinceStartup;
 
             this.currentAsset = AssetBundles.AssetBundleManager.LoadAssetAsync(assetBundleName, assetName, typeof(GameObject));
             // A null operation leaves currentAsset null, so IsLoaded still reports done and the
@@ -159,11 +159,11 @@ namespace Cutscene {
             GameObject prefab = this.currentAsset.GetAsset<GameObject>();
 
             if (null != prefab) {
-                GameObject go = (GameObject)Instantiate(prefab);
+                GameObject go = Instantiate(prefab);
                 this.AssignCurrentPage(go);
             }
             
-            float diffTime = Time.realtimeSinceStartup - timer;
+            float diffTime = Time.realtimeSinceStartup - startTime;
             if (null != prefab) {
                 Debug.Log(assetName + " was loaded successfully in " + diffTime + " seconds");
             } else {
@@ -177,7 +177,7 @@ namespace Cutscene {
 
         protected IEnumerator InstantiateNextGameObjectAsync(string assetBundleName, string assetName)
         { 
-            float timer = Time.realtimeSinceStartup;
+            float startTime = Time.realtimeSinceStartup;
 
             this.nextAsset = AssetBundles.AssetBundleManager.LoadAssetAsync(assetBundleName, assetName, typeof(GameObject));
             if (null == this.nextAsset) {
@@ -189,11 +189,11 @@ namespace Cutscene {
             GameObject prefab = this.nextAsset.GetAsset<GameObject>();
 
             if (null != prefab) {
-                GameObject go = (GameObject)Instantiate(prefab);
+                GameObject go = Instantiate(prefab);
                 this.AssignNextPage(go);
             }
             
-            float diffTime = Time.realtimeSinceStartup - timer;
+            float diffTime = Time.realtimeSinceStartup - startTime;
             if (null != prefab) {
                 Debug.Log(assetName + " was loaded successfully in " + diffTime + " seconds");
             } else {
@@ -251,14 +251,14 @@ namespace Cutscene {
                 // manager.
                 go.transform.SetParent(this.transform, false);
 
-                CutscenePage cs = go.GetComponent<CutscenePage>();
-                if (null != cs) {
+                CutscenePage page = go.GetComponent<CutscenePage>();
+                if (null != page) {
                     if (null != this.currentPage) {
                         // The outgoing page's target volume becomes the new page's starting
                         // volume.
                         this.previousBackingVolume = this.currentPage.easeVolumeTo;
                     }
-                    this.currentPage = cs;
+                    this.currentPage = page;
                     this.currentPage.Init();
                     this.currentPage.gameObject.SetActive(true);
                     return;
@@ -272,9 +272,9 @@ namespace Cutscene {
             if (null != go) {
                 go.transform.SetParent(this.transform, false);
                 
-                CutscenePage cs = go.GetComponent<CutscenePage>();
-                if (null != cs) {
-                    this.nextPage = cs;
+                CutscenePage page = go.GetComponent<CutscenePage>();
+                if (null != page) {
+                    this.nextPage = page;
                     // Stays hidden until CheckResources promotes it.
                     this.nextPage.gameObject.SetActive(false);
                     return;
@@ -509,18 +509,18 @@ namespace Cutscene {
         {
             this.timer += Time.unscaledDeltaTime;
 
-            bool result = true;
+            bool allPanelsDone = true;
 
             // Walks every panel up to the current one; earlier panels keep tweening after newer
             // ones appear.
             for (int i = Mathf.Min(this.panelCounter, this.panels.Count - 1); i >= 0; i--) {
                 this.panels[i].UpdateTweens();
-                result &= this.panels[i].IsDone();
+                allPanelsDone &= this.panels[i].IsDone();
             }
 
             // Moves on by itself once all shown panels are done, but never past the last one; the
             // final step is left to a tap.
-            if (result && this.panelCounter < this.panels.Count - 1) {
+            if (allPanelsDone && this.panelCounter < this.panels.Count - 1) {
                 this.Advance();
             }
         }
@@ -607,10 +607,10 @@ namespace Cutscene {
 
         public int blockingTicks = 0;
         protected int blockingTickTimer = 0;
-        public void IncBlockingTickTimer(Metronome rhs)
+        public void IncBlockingTickTimer(Metronome metronome)
         {
             // Ignores ticks from any metronome other than the one this item registered with.
-            if (rhs == this.Ticks.currentMetronome) {
+            if (metronome == this.Ticks.currentMetronome) {
                 this.blockingTickTimer++;
             }
         }
@@ -663,16 +663,16 @@ namespace Cutscene {
 
             this.Sprite.color = Color.white;
             
-            bool showWithTweens = true;
+            bool tweensDone = true;
             for (int i = 0; i < this.tweens.Length; i++) {
                 this.tweens[i].InitTween();
                 this.tweens[i].enabled = true;
 
-                showWithTweens &= this.tweens[i].CanContinue();
+                tweensDone &= this.tweens[i].CanContinue();
             }
 
             // CanContinue only goes from false to true; once set it stays set until OnEnable.
-            this.CanContinue |= showWithTweens && false == this.IsBlocking();
+            this.CanContinue |= tweensDone && false == this.IsBlocking();
             this.ShowingTweens = true;
         }   
         public void UpdateTweens()
@@ -681,12 +681,12 @@ namespace Cutscene {
                 return;
             }
 
-            bool showWithTweens = true;
+            bool tweensDone = true;
             for (int i = 0; i < this.tweens.Length; i++) {
-                showWithTweens &= this.tweens[i].Update();
+                tweensDone &= this.tweens[i].Update();
             }
 
-            this.CanContinue |= showWithTweens && false == this.IsBlocking();
+            this.CanContinue |= tweensDone && false == this.IsBlocking();
         }
     }
 }
