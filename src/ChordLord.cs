@@ -125,21 +125,21 @@ public class ChordLord
         return s;
     }
 
-    public void StepRhythm(int rhythm)
+    public void StepRhythm(int songStep)
     {
         if (type == ChordLordType.melody)
         {
             // Even places always sound; odd ones only where the intensity lets them.
-            if ((((intensityMask | 0x55) >> (rhythm & 7)) & 1) == 1)
+            if ((((intensityMask | 0x55) >> (songStep & 7)) & 1) == 1)
             {
-                Play(song.melody, rhythm, 60, song.second ? SoundDefinition.Preset.lead_2 : SoundDefinition.Preset.lead);
+                Play(song.melody, songStep, 60, song.second ? SoundDefinition.Preset.lead_2 : SoundDefinition.Preset.lead);
             }
         }
-        else if (song.chords[rhythm % song.chords.Length] == 'x')
+        else if (song.chords[songStep % song.chords.Length] == 'x')
         {
             // Root on the left, fifth on the right.
             SoundDefinition.Preset preset = song.second ? SoundDefinition.Preset.chords_2 : SoundDefinition.Preset.chords;
-            int root = NoteFor(rhythm, 0, 48);
+            int root = NoteFor(songStep, 0, 48);
             PlayNote(preset, root, -0.5f);
             PlayNote(preset, root + 7, 0.5f);
         }

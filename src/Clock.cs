@@ -123,14 +123,14 @@ public class Clock : MonoBehaviour
 
         if ( (source != null) && (GameStateManager.Get().IsOOBELevel == false) )
         {
-            int secondsRemainging = Mathf.FloorToInt(GameStateManager.Get().TimeRemaining);
+            int secondsRemaining = Mathf.FloorToInt(GameStateManager.Get().TimeRemaining);
             // Plays at most once for each whole second, and only during the last five seconds,
             // from 4 down to 0.
-            if (prevSecondsRemaining != secondsRemainging)
+            if (prevSecondsRemaining != secondsRemaining)
             {
-                prevSecondsRemaining = secondsRemainging;
+                prevSecondsRemaining = secondsRemaining;
 
-                if ((secondsRemainging >= 0) && (secondsRemainging < 5) && (countDownSound != null))
+                if ((secondsRemaining >= 0) && (secondsRemaining < 5) && (countDownSound != null))
                 {
                     source.volume = GameStateManager.GetGlobalSfxVolume();
                     source.clip = countDownSound;

@@ -50,7 +50,7 @@ public class SynthVoice
     }
 
     // Full priority while the sound rises, then falling with the envelope; 0 when silent.
-    public int PriorityWithEnveope()
+    public int PriorityWithEnvelope()
     {
         switch (stage)
         {

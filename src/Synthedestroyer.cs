@@ -138,7 +138,7 @@ public class Synthedestroyer : MonoBehaviour
 		// Beat length is scaled by the rhythm multiplier; for example, at 0.5 a beat of 6000
 		// becomes 3000 samples per channel.
 		int sampsPCPB = (int)(samplesPerChannelPerBeat*samplesPerChannelPerBeatMultiplier);
-		float sampsPCPBRecip = ((float)samplesPerChannelPerBeat*samplesPerChannelPerBeatMultiplier)/6000f;
+		float voiceRate = (samplesPerChannelPerBeat*samplesPerChannelPerBeatMultiplier)/6000f;
 		
 		float musicGain = gain;
 		
@@ -156,7 +156,7 @@ public class Synthedestroyer : MonoBehaviour
 					{
 						for(int t = 0; t<numMusicVoices; ++t)
 						{
-							musicVoices[t].CalculateMono(samples, ofs, ofs+samplesLeft, sampsPCPBRecip);
+							musicVoices[t].CalculateMono(samples, ofs, ofs+samplesLeft, voiceRate);
 						}
 						sampsPCUS -= samplesLeft;
 						break;
@@ -167,7 +167,7 @@ public class Synthedestroyer : MonoBehaviour
 						{
 							for(int t = 0; t<numMusicVoices; ++t)
 							{
-								musicVoices[t].CalculateMono(samples, ofs, ofs+sampsPCUS, sampsPCPBRecip);
+								musicVoices[t].CalculateMono(samples, ofs, ofs+sampsPCUS, voiceRate);
 							}
 							samplesLeft -= sampsPCUS;
 							ofs += sampsPCUS;
@@ -212,7 +212,7 @@ public class Synthedestroyer : MonoBehaviour
 					{
 						for(int t = 0; t<numMusicVoices; ++t)
 						{
-							musicVoices[t].CalculateStereo(samples, channels, ofs, ofs+samplesLeft, sampsPCPBRecip);
+							musicVoices[t].CalculateStereo(samples, channels, ofs, ofs+samplesLeft, voiceRate);
 						}
 						sampsPCUS -= pcSamplesLeft;
 						break;
@@ -224,7 +224,7 @@ public class Synthedestroyer : MonoBehaviour
 							int psLeftSampsPCUS = sampsPCUS*channels;
 							for(int t = 0; t<numMusicVoices; ++t)
 							{
-								musicVoices[t].CalculateStereo(samples, channels, ofs, ofs+psLeftSampsPCUS, sampsPCPBRecip);
+								musicVoices[t].CalculateStereo(samples, channels, ofs, ofs+psLeftSampsPCUS, voiceRate);
 							}
 							pcSamplesLeft -= sampsPCUS;
 							samplesLeft -= psLeftSampsPCUS;
@@ -275,7 +275,7 @@ public class Synthedestroyer : MonoBehaviour
     }
     
     // note that a beat is a 16th note, stepbeats and rebeats
-    void OnTick(Metronome beat)
+    void OnTick(Metronome metronome)
     {
 		// Tempo follows the metronome; the countdown is resynced to its remaining time only when
 		// the beat length changes.
@@ -285,8 +285,7 @@ public class Synthedestroyer : MonoBehaviour
 			SetSamplesPerChannelPerBeat( desiredSamplesPerChannelPerBeat );
 			// Taking the remainder modulo the beat length keeps the next step in phase with the
 			// metronome's next tick.
-			int samplesPerChannelSinceEigth = (Mathf.FloorToInt(ticker.SecondsRemaining*adjustedSampleRate))%desiredSamplesPerChannelPerBeat;
-			samplesPerChannelUntilStep = samplesPerChannelSinceEigth;
+			samplesPerChannelUntilStep = (Mathf.FloorToInt(ticker.SecondsRemaining*adjustedSampleRate))%desiredSamplesPerChannelPerBeat;
 		}
 	}
     
@@ -338,12 +337,12 @@ public class Synthedestroyer : MonoBehaviour
     // do music stuff, inc. related operations like chords, arps, panning
     void StepMusic()
     {
-		int musicRhythm = bassMachine.StepSequence();
+		int songStep = bassMachine.StepSequence();
 		
 		beatBox.StepSequence();
 		
-		melody.StepRhythm(musicRhythm);
-		chordLordFifth.StepRhythm(musicRhythm);
+		melody.StepRhythm(songStep);
+		chordLordFifth.StepRhythm(songStep);
     }
     
     // play a sound on the lowest priority synth voice
@@ -359,7 +358,7 @@ public class Synthedestroyer : MonoBehaviour
 	        
 			foreach (SynthVoice sv in musicVoices)
 	        {
-				int svPriority = sv.PriorityWithEnveope();
+				int svPriority = sv.PriorityWithEnvelope();
 				if (svPriority<lowestPriority)
 				{
 					lowestPriority = svPriority;

@@ -19,11 +19,11 @@ public class TimingLights : MonoBehaviour {
     {
         // Normalized time is scaled to 0..8. For example, 0.6 gives 4.8, so lights from index 2 up
         // are bright, and since floor 4 is even they get an extra 0.5.
-        var ticker = GameStateManager.GetTicker().GetNormalizedTimeUntilTransition() * 8.0f;
-        if (ticker > 0)
+        var timeLeft = GameStateManager.GetTicker().GetNormalizedTimeUntilTransition() * 8.0f;
+        if (timeLeft > 0)
         {
-            bool flag = (i >= Mathf.FloorToInt(ticker / 2) && Mathf.FloorToInt(ticker / 2) >= 0);
-            return (flag ? 1.0f : 0.1f) * (Mathf.FloorToInt(ticker) % 2 == 1 ? speedManagerTicker.GetRemainingTime() / 2 : (speedManagerTicker.GetRemainingTime() / 2) + (flag ? 0.5f : 0));
+            bool bright = (i >= Mathf.FloorToInt(timeLeft / 2) && Mathf.FloorToInt(timeLeft / 2) >= 0);
+            return (bright ? 1.0f : 0.1f) * (Mathf.FloorToInt(timeLeft) % 2 == 1 ? speedManagerTicker.GetRemainingTime() / 2 : (speedManagerTicker.GetRemainingTime() / 2) + (bright ? 0.5f : 0));
         }
         // With no time left, every light stays at a tenth, and its phase alternates on even and
         // odd tick totals.

@@ -151,15 +151,15 @@ public class TweenDefinition {
 	/// fully opaque 1.
 	/// </summary>
 	public float GetAlpha(float t) {
-		float ret = 0.0f;
-		float avg = 0.0f;
+		float alphaSum = 0.0f;
+		float alphaCount = 0.0f;
 		foreach(Tween tw in TweenStack) {
 			if(tw.Type == Tween.TweenTypeEnum.Alpha) {
-				tw.ApplyAlphaCumulative(t, ref ret);
-				avg++;
+				tw.ApplyAlphaCumulative(t, ref alphaSum);
+				alphaCount++;
 			}
 		}
-		return (avg <= 0) ? 1.0f : (ret / avg);
+		return (alphaCount <= 0) ? 1.0f : (alphaSum / alphaCount);
 	}
 
 	public int GetNumVisibleProperties() {

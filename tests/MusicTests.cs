@@ -164,16 +164,16 @@ public class MusicTests
         SynthVoice.SetSampleRate(24000);
         SynthVoice voice = new SynthVoice();
         SoundDefinition kick = SoundDefinition.GetPresetSoundDefinition(SoundDefinition.Preset.bassDrum);
-        Assert.Equal(0, voice.PriorityWithEnveope());
+        Assert.Equal(0, voice.PriorityWithEnvelope());
 
         voice.PlaySound(kick);
-        Assert.Equal(kick.priority, voice.PriorityWithEnveope());
+        Assert.Equal(kick.priority, voice.PriorityWithEnvelope());
         float[] start = new float[480];
         voice.CalculateStereo(start, 2, 0, start.Length, 1f);
-        Assert.InRange(voice.PriorityWithEnveope(), 1, kick.priority - 1);
+        Assert.InRange(voice.PriorityWithEnvelope(), 1, kick.priority - 1);
 
         float[] once = Play(kick, 1f, 24000, voice);
-        Assert.Equal(0, voice.PriorityWithEnveope());
+        Assert.Equal(0, voice.PriorityWithEnvelope());
         float[] twice = Play(kick, 2f, 24000, voice);
         int len1 = Array.FindLastIndex(once, x => x != 0f) / 2;
         int len2 = Array.FindLastIndex(twice, x => x != 0f) / 2;
