@@ -73,19 +73,19 @@ public class Arm : MonoBehaviour
         Vector2 nextPos = new Vector2();
         if(transitionIn)
         {
-            float x = xTransitionIn.Evaluate(t);
+            float curveValue = xTransitionIn.Evaluate(t);
             // Curve value 0 places the arm one width off to its side, 1 places it at the anchor;
             // unclamped so curves may overshoot.
-            nextPos.x = Mathf.LerpUnclamped(_cachedDims.x * (lhs ? -1.0f : 1.0f), 0.0f, x);
-            x = yTransitionIn.Evaluate(t);
-            nextPos.y = Mathf.LerpUnclamped(0.0f, _cachedDims.y, x);
+            nextPos.x = Mathf.LerpUnclamped(_cachedDims.x * (lhs ? -1.0f : 1.0f), 0.0f, curveValue);
+            curveValue = yTransitionIn.Evaluate(t);
+            nextPos.y = Mathf.LerpUnclamped(0.0f, _cachedDims.y, curveValue);
         }
         else
         {
-            float x = xTransitionOut.Evaluate(t);
-            nextPos.x = Mathf.LerpUnclamped(_cachedDims.x * (lhs ? -1.0f : 1.0f), 0.0f, x);
-            x = yTransitionOut.Evaluate(t);
-            nextPos.y = Mathf.LerpUnclamped(0.0f, _cachedDims.y, x);
+            float curveValue = xTransitionOut.Evaluate(t);
+            nextPos.x = Mathf.LerpUnclamped(_cachedDims.x * (lhs ? -1.0f : 1.0f), 0.0f, curveValue);
+            curveValue = yTransitionOut.Evaluate(t);
+            nextPos.y = Mathf.LerpUnclamped(0.0f, _cachedDims.y, curveValue);
         }
 
         //apply bob

@@ -99,15 +99,15 @@ public class EOGBeltAnimator : MonoBehaviour
             while (state != AnimState.POST_CRATES)
                 yield return 0;
 
-            float t = 0.0f;
+            float speed = 0.0f;
             float timer = rampUpDuration;
             while (timer > 0.0f)
             {
                 // Timer counts down, so the curve is read backwards to ramp speed back down.
-                t = rampUpAnim.Evaluate(Mathf.Clamp01(timer / rampUpDuration));
+                speed = rampUpAnim.Evaluate(Mathf.Clamp01(timer / rampUpDuration));
                 for (int i = 0; i < anims.Length; ++i)
                 {
-                    anims[i].SetFloat("Speed", t);
+                    anims[i].SetFloat("Speed", speed);
                 }
                 yield return 0;
                 timer -= Time.unscaledDeltaTime;
@@ -272,12 +272,12 @@ public class EOGBeltAnimator : MonoBehaviour
             {                
                 pair.crate.SetTrailEnabled(true);
 
-                RectTransform newTransform = pair.crate.RectXform;
+                RectTransform crateXform = pair.crate.RectXform;
                 newPos = GetTrashBezierPoint(0.0f);
-                newTransform.position = Vector3.MoveTowards(newTransform.position, newPos, Time.unscaledDeltaTime * trashThrowSpeed);
+                crateXform.position = Vector3.MoveTowards(crateXform.position, newPos, Time.unscaledDeltaTime * trashThrowSpeed);
                 // Snaps into the curve phase once within about 0.3 units of its start; that is
                 // when the garbage count rises and the boss reacts.
-                if (Mathf.Abs((newTransform.position - newPos).sqrMagnitude) < 0.1f)
+                if (Mathf.Abs((crateXform.position - newPos).sqrMagnitude) < 0.1f)
                 {
                     pair.timer = 0.0f;
                     pair.crate.SetTrailEnabled(false);
@@ -288,13 +288,13 @@ public class EOGBeltAnimator : MonoBehaviour
             }
             else
             {
-                RectTransform newTransform = pair.crate.RectXform;
+                RectTransform crateXform = pair.crate.RectXform;
                 // The curve runs coughDuration seconds, faster while held.
                 pair.timer += Time.deltaTime*speedup;
                 newPos = GetTrashBezierPoint(Mathf.Clamp01(pair.timer/(coughDuration)));
-                newTransform.position = newPos;
+                crateXform.position = newPos;
 
-                newTransform.localRotation *= Quaternion.Euler(0.0f, 0.0f, trashThrowRotSpeed * Time.unscaledDeltaTime);
+                crateXform.localRotation *= Quaternion.Euler(0.0f, 0.0f, trashThrowRotSpeed * Time.unscaledDeltaTime);
                 
                 if (pair.timer >= coughDuration)
                 {
@@ -302,7 +302,7 @@ public class EOGBeltAnimator : MonoBehaviour
                     
                     GameStates.IGResults.Get().OnCough(pair.crate);
                     pair.crate.enabled = false;
-                    newTransform.localRotation = Quaternion.identity;
+                    crateXform.localRotation = Quaternion.identity;
                     
                     pair.crate.RecycleWhenYouCan();
                     badCrates.RemoveFirst();
@@ -370,14 +370,14 @@ public class EOGBeltAnimator : MonoBehaviour
         {
             anims[i].SetBool("Animate", true);
         }
-        float t = 0.0f;
+        float speed = 0.0f;
         timer = 0.0f;
         while (timer < rampUpDuration)
         {
-            t = rampUpAnim.Evaluate(timer/rampUpDuration);
+            speed = rampUpAnim.Evaluate(timer/rampUpDuration);
             for (int i = 0; i < anims.Length; ++i)
             {
-                anims[i].SetFloat("Speed", t);
+                anims[i].SetFloat("Speed", speed);
             }
             yield return 0;
             timer += Time.deltaTime;

@@ -106,13 +106,13 @@ public class EOGCrate : PooledMonoBehaviour
         state = CrateState.OPENING;
         float timer = 0.0f;
         Vector3 scale = new Vector3();
-        float squashCoEff;
+        float widthBulge;
         while (timer <= openingAnimationTime)
         {
             // Sine hump over the animation: width grows from 1 to 1 + squashCoeff at the midpoint
             // and returns to 1 at the end. With squashCoeff 0.25 the peak width is 1.25.
-            squashCoEff = Mathf.Sin(Mathf.PI * timer / openingAnimationTime) * squashCoeff;
-            scale.Set(1.0f + squashCoEff,
+            widthBulge = Mathf.Sin(Mathf.PI * timer / openingAnimationTime) * squashCoeff;
+            scale.Set(1.0f + widthBulge,
                         Ease.QuintBackIn(timer, 1.0f, maxBounce, openingAnimationTime),
                         1.0f);
             transform.localScale = scale;
@@ -321,10 +321,10 @@ public class EOGCrate : PooledMonoBehaviour
     public void RecycleWhenYouCan()
     {
         StopAllCoroutines();
-        StartCoroutine(RecyleWhenYouCanThread());
+        StartCoroutine(RecycleWhenYouCanThread());
     }
 
-    protected IEnumerator RecyleWhenYouCanThread()
+    protected IEnumerator RecycleWhenYouCanThread()
     {
         while (!CanRecycle())
         {

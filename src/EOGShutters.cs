@@ -85,28 +85,28 @@ public class EOGShutters : MonoBehaviour
 
         if (GameStateManager.IsInPreGame())
         {
-            Color temp = Color.white;
+            Color shutterColor = Color.white;
 
             switch(GameStateManager.Get().LevelWorld)
             {
                 case GameStateManager.LevelWorldEnum.Bakery:
-                        temp = bakeryColors;
+                        shutterColor = bakeryColors;
                     break;
                 case GameStateManager.LevelWorldEnum.Grocery:
-                        temp = groceryColors;
+                        shutterColor = groceryColors;
                     break;
                 case GameStateManager.LevelWorldEnum.Brewery:
-                        temp = breweryColors;
+                        shutterColor = breweryColors;
                     break;
                 case GameStateManager.LevelWorldEnum.Convenience:
-                        temp = convenienceColors;
+                        shutterColor = convenienceColors;
                     break;
                 default:
-                    temp = Color.black;
+                    shutterColor = Color.black;
                     break;
             }
 
-            image.color = temp;
+            image.color = shutterColor;
             logo.sprite = GameStateManager.Get().GetLevelWorldLogo();
             logo.enabled = logo.sprite != null;
         }

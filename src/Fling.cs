@@ -123,8 +123,8 @@ public class Fling : MonoBehaviour
         Rect.anchoredPosition = cachedPos;
         if (animating && (!Mathf.Approximately(rotRate, 0f)))
         {
-            float dt = (rotRate) * Time.deltaTime;
-            storedRot = (storedRot + dt) % 360f;
+            float rotStep = (rotRate) * Time.deltaTime;
+            storedRot = (storedRot + rotStep) % 360f;
 
             // Turns at least rotRate degrees per second and speeds up by five times the angle
             // still left, so a large gap closes quickly.
