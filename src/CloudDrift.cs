@@ -6,12 +6,12 @@ public class CloudDrift : MonoBehaviour {
 
     protected Vector2 _cachedPos = new Vector2();
 
-    private void AddHorizontal(float x)
+    private void AddHorizontal(float widthFraction)
     {
         _cachedPos = target.anchoredPosition;
         // Wraps the offset within one target width so the cloud loops; the modulo keeps the sign,
         // so a negative start stays negative.
-        _cachedPos.x = (_cachedPos.x + (x * target.rect.width)) % target.rect.width;
+        _cachedPos.x = (_cachedPos.x + (widthFraction * target.rect.width)) % target.rect.width;
         target.anchoredPosition = _cachedPos;
     }
 

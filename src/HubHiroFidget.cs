@@ -35,8 +35,8 @@ public class HubHiroFidget : MonoBehaviour
             {
                 // Every fidgetDuration the sprite switches between the two fidget frames.
                 // fidgetSprites needs at least two entries.
-                float mod = fidgetTimer % (fidgetDuration * 2.0f);
-                target.sprite = (mod < fidgetDuration) ? fidgetSprites[0] : fidgetSprites[1];
+                float cycleTime = fidgetTimer % (fidgetDuration * 2.0f);
+                target.sprite = (cycleTime < fidgetDuration) ? fidgetSprites[0] : fidgetSprites[1];
             }
         }
         else if(idleTimer > 0.0f)

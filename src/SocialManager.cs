@@ -117,15 +117,15 @@ public class SocialManager : MonoBehaviour {
 		}
 		public override int GetProgressCount() {
 			if (levelIdx >= 0) {
-				int val = GameStateManager.Get().saveData.LevelProg;
+				int levelsDone = GameStateManager.Get().saveData.LevelProg;
 				// The full ending counts perfect progression instead of plain level progress.
 				if (enumID == AchievementEnum.FinishFullEnd) {
-					val = GameStateManager.Get().saveData.GetPerfectProgression();
+					levelsDone = GameStateManager.Get().saveData.GetPerfectProgression();
 				}
 				// Takes the larger of saved progress (capped at levelIdx) and platform progress,
 				// so a reinstall without local save still shows the count earned earlier. E.g.
 				// levelIdx 10, LevelProg 4, platform 60 percent gives max(4, 6) = 6.
-				return Mathf.Max(Mathf.Clamp(val, 0, levelIdx), Mathf.RoundToInt(levelIdx * (float)(achievement.percentCompleted / 100d)));
+				return Mathf.Max(Mathf.Clamp(levelsDone, 0, levelIdx), Mathf.RoundToInt(levelIdx * (float)(achievement.percentCompleted / 100d)));
 			}
 			return 0;
 		}
@@ -261,11 +261,11 @@ public class SocialManager : MonoBehaviour {
 		public override int GetProgressCount() {
 			// Platform progress is used alone when no save exists; otherwise the higher of it and
 			// saved arm progression, then scaled to a count of arms.
-			var val = (float)(achievement.percentCompleted / 100d);
+			var armsFraction = (float)(achievement.percentCompleted / 100d);
 			if (GameStateManager.HasSaveData()) {
-				val = Mathf.Max(val, GameStateManager.Get().saveData.GetArmsProgression());
+				armsFraction = Mathf.Max(armsFraction, GameStateManager.Get().saveData.GetArmsProgression());
 			}
-			return Mathf.RoundToInt(val * Arm.MAX_ARMS);
+			return Mathf.RoundToInt(armsFraction * Arm.MAX_ARMS);
 		}
 		public override int GetMaxCount() {
 			return Arm.MAX_ARMS;
@@ -294,7 +294,7 @@ public class SocialManager : MonoBehaviour {
 	}
 	public static string EnumToStr(AchievementEnum id) {
 		// Bounds are the length of enumMap; INVALID and MAX both map to an empty string.
-		if ((int)id > -1 && (int)id < 10 ) { return enumMap[((int)id)]; }
+		if ((int)id > -1 && (int)id < enumMap.Length ) { return enumMap[((int)id)]; }
 		return string.Empty;
 	}
 	public static string EnumToStatStr(AchievementEnum id) {
@@ -360,9 +360,8 @@ public class SocialManager : MonoBehaviour {
 		// into it.
 		loaded = new AchievementHolder[(int)AchievementEnum.MAX];
 		for (int a = 0; a < (int)AchievementEnum.MAX; ++a) {
-			var enumv = (AchievementEnum)a;
 			if (loaded[a] == null) {
-				loaded[a] = GetAchievementHolder(enumv);
+				loaded[a] = GetAchievementHolder((AchievementEnum)a);
 			}
 		}
 

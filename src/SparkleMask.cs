@@ -47,25 +47,25 @@ public class SparkleMask : MonoBehaviour
         /// Returns false when t lies outside the buffered gap; inside, alpha dips from 1 to 0,
         /// holds at 0, then rises again.
         /// </summary>
-        public bool GetAlphaAt(float t, out float retVal)
+        public bool GetAlphaAt(float t, out float alpha)
         {
             if ((t < Start) || (t > End))
             {
-                retVal = 1f;
+                alpha = 1f;
                 return false;
             }
             else if ((t < Min) && (t >= Start))
             {
                 // For example, with Min 0.5, Start is 0.48 and t 0.49 gives an alpha of 0.5.
-                retVal = Mathf.Lerp(1f, 0f, (t - Start) / buffer);
+                alpha = Mathf.Lerp(1f, 0f, (t - Start) / buffer);
             }
             else if ((t > Max) && (t <= End))
             {
-                retVal = Mathf.Clamp01((t - Max) / (buffer));
+                alpha = Mathf.Clamp01((t - Max) / (buffer));
             }
             else
             {
-                retVal = 0f;
+                alpha = 0f;
             }
             return true;
         }
@@ -157,8 +157,8 @@ public class SparkleMask : MonoBehaviour
         }
         else
         {
-            float val = UnityEngine.Random.Range(flickerRange.x, flickerRange.y);
-            maskRect.transform.localScale = new Vector3(val, val, 1f);
+            float flickerScale = UnityEngine.Random.Range(flickerRange.x, flickerRange.y);
+            maskRect.transform.localScale = new Vector3(flickerScale, flickerScale, 1f);
         }
         flareRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, dimensions.x * alpha);
         flareRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, dimensions.y * alpha);
